@@ -15,7 +15,7 @@ using NTwain.Data;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Globalization;
-using Belvozo;
+using VelmeBex;
 using System.Security.Principal;
 #endregion
 namespace zeus
@@ -352,8 +352,7 @@ namespace zeus
                     this.ttTip.AutoPopDelay = 10000;
 
                     toptableLayoutPanel.ColumnStyles[0].SizeType = SizeType.Absolute;
-                    // Column 0 of the top panel is collapsed to zero width at startup.
-                    toptableLayoutPanel.ColumnStyles[0].Width = 0;
+                    // Column 0 of the top panel holds the folder panel at its fixed width.
 
                     // File I/O plug-in settings
                     string fioIniPath = Path.Combine(Application.StartupPath, "Plug-Ins", "Fio") + "\\Ulead32.INI";
@@ -540,8 +539,9 @@ namespace zeus
                             Log.Write(String.Format("_twain.DataTransferred : filepath not exist. {0}", tmpRawFilepath));
                             MessageBox.Show("SetupTwain - filepath not exist!", MDUtilities.twainAPName,
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            // An early return here skips the BeginInvoke below, so the job counter
-                            // is not decremented and the UI is not re-enabled.
+                            // An early return skips the BeginInvoke below, so the scan job is ended and
+                            // the window given back here.
+                            AbortScanJob();
                             return;
                         }
 
@@ -578,6 +578,7 @@ namespace zeus
                         {
                             MessageBox.Show("SetupTwain - enhance whole image fail!", MDUtilities.twainAPName,
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            AbortScanJob();
                             return;
                         }
 
@@ -590,6 +591,7 @@ namespace zeus
                             Log.Write("SetupTwain - _twain.DataTransferred : drawRulerOnWholeImagefail.");
                             MessageBox.Show("SetupTwain - drawRulerOnWholeImage failed!", MDUtilities.twainAPName,
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            AbortScanJob();
                             return;
                         }
 

@@ -293,6 +293,21 @@ namespace NTwain
             return ReturnCode.Success;
         }
 
+        /// <summary>Closes the open source, then the source manager.</summary>
+        public ReturnCode Close()
+        {
+            if (state == 4)
+            {
+                CurrentSource.Close();
+            }
+            if (state != 3)
+            {
+                return ReturnCode.Failure;
+            }
+            ChangeState(2);
+            return ReturnCode.Success;
+        }
+
         public IEnumerator<DataSource> GetEnumerator()
         {
             return (state >= 3 ? sources : new List<DataSource>()).GetEnumerator();

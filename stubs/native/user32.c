@@ -74,8 +74,9 @@ intptr_t FindWindow(const char *className, const char *windowName)
     return 0;
 }
 
-int PostMessage(intptr_t hwnd, uint32_t msg, intptr_t wParam, intptr_t lParam)
+int PostMessage(intptr_t hwnd, uint32_t msg, int32_t wParam32, int32_t lParam32)
 {
+    intptr_t wParam = wParam32, lParam = lParam32;
     MonoImage *image = forms_image();
     MonoClass *xplat = image ? mono_class_from_name(image, "System.Windows.Forms", "XplatUI") : NULL;
     if (!xplat || !hwnd) return 0;
@@ -88,7 +89,7 @@ int SetForegroundWindow(intptr_t hwnd) { (void)hwnd; return 0; }
 
 intptr_t GetSystemMenu(intptr_t hwnd, int revert) { (void)hwnd; (void)revert; return 0; }
 
-int InsertMenu(intptr_t menu, uint32_t position, uint32_t flags, uintptr_t id, const char *text)
+int InsertMenu(intptr_t menu, int32_t position, int32_t flags, int32_t id, const char *text)
 {
     (void)menu; (void)position; (void)flags; (void)id; (void)text;
     return 0;
