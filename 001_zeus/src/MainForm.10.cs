@@ -281,12 +281,12 @@ namespace zeus
         /// Writes a bitmap as a raw file through VelmeBex's SaveRawClass: 24-bit colour as RGB, 8-bit
         /// as grey. Returns 1 and fills header; 3 for another pixel format, 2 when it is too large.
         /// </summary>
-        private int WriteRawForImport(string bmpFilePath, string rawFilePath, ref SD_AlmedexRawImgHeader header)
+        private int WriteRawForImport(string bitmapFilePath, string rawFilePath, ref SD_AlmedexRawImgHeader header)
         {
             Log.Write("WriteRawForImport Start");
             try
             {
-                using (Bitmap bitmap = new Bitmap(bmpFilePath))
+                using (Bitmap bitmap = new Bitmap(bitmapFilePath))
                 {
                     bool isColor = bitmap.PixelFormat == PixelFormat.Format24bppRgb;
                     if (!isColor && bitmap.PixelFormat != PixelFormat.Format8bppIndexed)
@@ -312,8 +312,9 @@ namespace zeus
                     rawHeader.dwRowBytes = (uint)(bitmap.Width * bytesPerPixel);
                     rawHeader.dwWidth = (uint)bitmap.Width;
                     rawHeader.dwHeight = (uint)bitmap.Height;
-                    rawHeader.XResolution = (uint)Math.Round(bitmap.HorizontalResolution);
-                    rawHeader.YResolution = (uint)Math.Round(bitmap.VerticalResolution);
+                    PointF resolution = BitmapResolution(bitmapFilePath, bitmap);
+                    rawHeader.XResolution = (uint)Math.Round(resolution.X);
+                    rawHeader.YResolution = (uint)Math.Round(resolution.Y);
                     rawHeader.wCheckHeight = (ushort)Math.Min(SaveRawClass.CheckHeight, bitmap.Height);
                     rawHeader.szICCProfileFilename = new byte[256];
                     rawHeader.cReserved = new byte[256];
@@ -368,6 +369,25 @@ namespace zeus
                 Log.Write(string.Format("WriteRawForImport End : {0}", ex.Message));
                 return 2;
             }
+        }
+
+        /// <summary>
+        /// The bitmap's resolution in dpi; where the image library reads none, the pixels per metre
+        /// of the file's BITMAPINFOHEADER, and 500 dpi where the file has none either.
+        /// </summary>
+        private static PointF BitmapResolution(string bitmapFilePath, Bitmap bitmap)
+        {
+            PointF resolution = new PointF(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+            if (resolution.X < 1 || resolution.Y < 1)
+            {
+                byte[] head = new byte[46];
+                using (FileStream fs = File.OpenRead(bitmapFilePath))
+                {
+                    fs.Read(head, 0, head.Length);
+                }
+                resolution = new PointF(BitConverter.ToInt32(head, 38) * 0.0254f, BitConverter.ToInt32(head, 42) * 0.0254f);
+            }
+            return resolution.X < 1 || resolution.Y < 1 ? new PointF(500, 500) : resolution;
         }
 
         /// <summary>

@@ -288,6 +288,11 @@ namespace zeus
                             model1chkBox.Checked = true;
                             break;
                     }
+                    // Mono raises ItemSelectionChanged for a selection made before the folder list has
+                    // its handle, and then reports no selected item; with the thumbnail list and the
+                    // handle ready first, selecting the current folder loads it as on Windows.
+                    this.InitThumbnailView();
+                    _ = this.directorylistView.Handle;
                     this.LoadDirectory();
                     this.InitDirectorylistView();
 
@@ -325,8 +330,6 @@ namespace zeus
                         Log.Write(String.Format("MIIDTGAPI_Init fail : {0}", nRet));
                     }
                     Log.Write("MIIDTGAPI_Init End");
-
-                    this.InitThumbnailView();
 
                     //Load settings
                     startform.updatestring(MDLocalize.GetString("Msg_StartForm_LoadSettings"));
