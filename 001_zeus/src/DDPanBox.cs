@@ -11,8 +11,8 @@ namespace DDPanBox
 {
     /// <summary>
     /// MainForm's viewer: shows the selected raw image fitted and centred with its crop frame (red,
-    /// 2 px), which the user moves (drag inside), resizes (drag the lower right corner) and turns
-    /// (drag with the right button); shows a scan's strips while it runs.
+    /// 2 px), which the user moves (drag inside), resizes (drag the lower right corner) and, for a
+    /// finger frame, turns (drag with the right button); shows a scan's strips while it runs.
     /// </summary>
     public class DDPanBox : Control
     {
@@ -332,7 +332,7 @@ namespace DDPanBox
             RectangleF frame = FrameToPaint(cropRect);
             PointF local = ToFrame(e.Location, frame);
             bool inside = Math.Abs(local.X) <= frame.Width / 2 + CornerGrip && Math.Abs(local.Y) <= frame.Height / 2 + CornerGrip;
-            if (e.Button == MouseButtons.Right)
+            if (e.Button == MouseButtons.Right && printType == 0)
             {
                 dragMode = DragMode.Turn;
                 dragAngle = frameAngle - AngleTo(e.Location);
@@ -392,7 +392,11 @@ namespace DDPanBox
             if (Owner != null)
             {
                 Owner.SaveCropFrameForDDPanBox(Rectangle.Round(cropRect), (ushort)printType);
-                Owner.SaveCropFrameRotateAngleForDDPanBox(frameAngle);
+                // Only the finger frame keeps an angle (column 70); the palm frame stays upright.
+                if (printType == 0)
+                {
+                    Owner.SaveCropFrameRotateAngleForDDPanBox(frameAngle);
+                }
             }
         }
 

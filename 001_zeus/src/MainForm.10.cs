@@ -372,6 +372,25 @@ namespace zeus
         }
 
         /// <summary>
+        /// Writes the resolution into a BMP file's BITMAPINFOHEADER (pixels per metre), which the
+        /// image library here leaves at its screen default when it saves a bitmap.
+        /// </summary>
+        private static void SetBitmapFileResolution(string bitmapFilePath, uint dpi)
+        {
+            if (!File.Exists(bitmapFilePath))
+            {
+                return;
+            }
+            byte[] pixelsPerMetre = BitConverter.GetBytes((int)Math.Round(dpi / 0.0254));
+            using (FileStream fs = new FileStream(bitmapFilePath, FileMode.Open, FileAccess.Write))
+            {
+                fs.Seek(38, SeekOrigin.Begin);
+                fs.Write(pixelsPerMetre, 0, 4);
+                fs.Write(pixelsPerMetre, 0, 4);
+            }
+        }
+
+        /// <summary>
         /// The bitmap's resolution in dpi; where the image library reads none, the pixels per metre
         /// of the file's BITMAPINFOHEADER, and 500 dpi where the file has none either.
         /// </summary>
@@ -454,6 +473,7 @@ namespace zeus
                     Directory.CreateDirectory(location);
                     string clipFilePath = Path.Combine(location, DateTime.Now.ToString("yyyyMMddHHmmss") + "_clip.bmp");
                     AlmedexResizeClipImage(clipped, resolution, clipFilePath);
+                    SetBitmapFileResolution(clipFilePath, resolution);
                     Log.Write(string.Format("clipBtn_Click : {0}", clipFilePath));
                 }
             }
