@@ -133,9 +133,9 @@ namespace zeus
                 }
 
                 outerRulerStringFormat.Alignment = StringAlignment.Center;
-                outerRulerStringFormat.LineAlignment = StringAlignment.Far;
+                outerRulerStringFormat.LineAlignment = StringAlignment.Center;
                 innerRulerStringFormat.Alignment = StringAlignment.Center;
-                innerRulerStringFormat.LineAlignment = StringAlignment.Near;
+                innerRulerStringFormat.LineAlignment = StringAlignment.Center;
 
                 bmpRgbUpRuler = DrawRuler(width, rulerWidth, dpi, false, false);
                 bmpRgbBottomRuler = DrawRuler(width, rulerWidth, dpi, false, true);
@@ -192,37 +192,46 @@ namespace zeus
         }
 
         /// <summary>
-        /// A white band length x rulerWidth (turned upright for the sides) with black ticks every
-        /// millimetre, longer every half and whole centimetre, and the centimetre numbers. The ticks
-        /// start at the band's outer edge (the image's edge); inner tells which edge that is.
+        /// A white band along one edge (length long, rulerWidth wide; upright for the sides) with
+        /// black ticks from the image's edge every millimetre, longer every half and whole
+        /// centimetre, and the centimetre numbers beyond them. farEdge is the bottom or right band.
         /// </summary>
         private Bitmap DrawRuler(int length, int rulerWidth, float dpi, bool vertical, bool farEdge)
         {
-            Bitmap band = new Bitmap(length, rulerWidth, PixelFormat.Format24bppRgb);
+            Bitmap band = vertical ? new Bitmap(rulerWidth, length, PixelFormat.Format24bppRgb) : new Bitmap(length, rulerWidth, PixelFormat.Format24bppRgb);
             band.SetResolution(dpi, dpi);
             using (Graphics g = Graphics.FromImage(band))
             {
-                g.FillRectangle(brushWhite, 0, 0, length, rulerWidth);
+                g.FillRectangle(brushWhite, 0, 0, band.Width, band.Height);
                 float pixelsPerMillimetre = dpi / 25.4f;
+                float edge = farEdge ? rulerWidth : 0;
+                float inward = farEdge ? -1 : 1;
                 for (int mm = 0; mm * pixelsPerMillimetre < length; mm++)
                 {
-                    float x = mm * pixelsPerMillimetre;
-                    float tick = mm % 10 == 0 ? 0.6f : mm % 5 == 0 ? 0.4f : 0.2f;
-                    g.DrawLine(penBlack3, x, 0, x, rulerWidth * tick);
+                    float along = mm * pixelsPerMillimetre;
+                    float tick = rulerWidth * (mm % 10 == 0 ? 0.35f : mm % 5 == 0 ? 0.25f : 0.15f);
+                    if (vertical)
+                    {
+                        g.DrawLine(penBlack3, edge, along, edge + inward * tick, along);
+                    }
+                    else
+                    {
+                        g.DrawLine(penBlack3, along, edge, along, edge + inward * tick);
+                    }
                     if (mm % 10 == 0 && mm > 0)
                     {
-                        g.DrawString((mm / 10).ToString(), rulerStringFont, brushBlack, new RectangleF(x - rulerWidth, 0, 2 * rulerWidth, rulerWidth), outerRulerStringFormat);
+                        // The number sits in the part of the band that the ticks leave free.
+                        float from = farEdge ? 0 : rulerWidth * 0.35f;
+                        if (vertical)
+                        {
+                            g.DrawString((mm / 10).ToString(), rulerStringFont, brushBlack, new RectangleF(from, along - rulerWidth / 2f, rulerWidth * 0.65f, rulerWidth), innerRulerStringFormat);
+                        }
+                        else
+                        {
+                            g.DrawString((mm / 10).ToString(), rulerStringFont, brushBlack, new RectangleF(along - rulerWidth, from, 2 * rulerWidth, rulerWidth * 0.65f), outerRulerStringFormat);
+                        }
                     }
                 }
-            }
-            // The band is drawn with its outer edge on top; turn it to the edge it belongs to.
-            if (vertical)
-            {
-                band.RotateFlip(farEdge ? RotateFlipType.Rotate90FlipNone : RotateFlipType.Rotate90FlipX);
-            }
-            else if (farEdge)
-            {
-                band.RotateFlip(RotateFlipType.RotateNoneFlipY);
             }
             return band;
         }
