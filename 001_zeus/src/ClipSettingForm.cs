@@ -14,7 +14,7 @@ namespace zeus
             InitializeComponent();
             this.Text = MDUtilities.twainAPName;
             this.resolutionLabel.Text = MDLocalize.GetString("Clip_Resolution");
-            this.cancelButton.Text = MDLocalize.GetString("Msg_Cancel");
+            this.cancelButton.Text = MDLocalize.GetString("Button_Cancel");
             foreach (uint resolution in resolutions)
             {
                 this.resolutionComboBox.Items.Add(resolution + " ppi");

@@ -209,6 +209,9 @@ namespace DDPanBox
                 float scale = (float)gradualImage.Width / gradualWidth;
                 using (Graphics g = Graphics.FromImage(gradualImage))
                 {
+                    // Nearest neighbour, so the strips meet without a blended seam.
+                    g.InterpolationMode = InterpolationMode.NearestNeighbor;
+                    g.PixelOffsetMode = PixelOffsetMode.Half;
                     g.DrawImage(strip, new RectangleF(0, gradualRow * scale, gradualImage.Width, count * scale));
                 }
             }

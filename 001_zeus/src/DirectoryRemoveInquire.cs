@@ -15,7 +15,7 @@ namespace zeus
             this.listOnlyRadioButton.Text = MDLocalize.GetString("DirRemove_ListOnly");
             this.deleteFilesRadioButton.Text = MDLocalize.GetString("DirRemove_DeleteFiles");
             this.dontAskCheckBox.Text = MDLocalize.GetString("DirRemove_DontAskAgain");
-            this.cancelButton.Text = MDLocalize.GetString("Msg_Cancel");
+            this.cancelButton.Text = MDLocalize.GetString("Button_Cancel");
             this.listOnlyRadioButton.Checked = removeMethod != 1;
             this.deleteFilesRadioButton.Checked = removeMethod == 1;
         }

@@ -23,7 +23,7 @@ namespace zeus
             this.lampHeaderLabel.Text = MDLocalize.GetString("Setting_Lamp");
             this.autoHeaderLabel.Text = MDLocalize.GetString("Setting_AutoExposure");
             this.manualHeaderLabel.Text = MDLocalize.GetString("Setting_ManualExposure");
-            this.cancelButton.Text = MDLocalize.GetString("Msg_Cancel");
+            this.cancelButton.Text = MDLocalize.GetString("Button_Cancel");
             foreach (ComboBox lamp in lampComboBoxes)
             {
                 lamp.Items.Add(MDLocalize.GetString("Setting_LampBack"));
