@@ -84,10 +84,11 @@ namespace zeus
         /// </summary>
         public static void CheckNecessaryDlls()
         {
+            string programDirectory = Path.GetDirectoryName(typeof(MDUtilities).Assembly.Location);
             foreach (string name in necessaryDlls)
             {
-                if (!File.Exists(Path.Combine(Application.StartupPath, name + ".dll"))
-                    && !File.Exists(Path.Combine(Application.StartupPath, "lib" + name + ".so")))
+                if (!File.Exists(Path.Combine(programDirectory, name + ".dll"))
+                    && !File.Exists(Path.Combine(programDirectory, "lib" + name + ".so")))
                 {
                     Log.Write(string.Format("CheckNecessaryDlls : {0} missing", name));
                     MessageBox.Show(string.Format(MDLocalize.GetString("Msg_DllNotFound"), twainAPName, name), twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -1,0 +1,80 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+using zeus;
+
+namespace MiFP.Tests
+{
+    /// <summary>Starts MainForm as the program does, on a storage folder and save location of its own.</summary>
+    sealed class App : IDisposable
+    {
+        public readonly MainForm Form;
+        public readonly string Folder;
+        public readonly string SaveLocation;
+
+        public App(string folder = null)
+        {
+            Folder = folder ?? Ui.NewFolder("folder");
+            SaveLocation = Ui.NewFolder("save");
+            string config = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Torviza");
+            Directory.CreateDirectory(config);
+            using (Stream stream = File.Create(Path.Combine(config, "MiFP_Directory.dat")))
+            {
+                new BinaryFormatter().Serialize(stream, new DirectoryBucket { list = new ArrayList { Folder }, currentPath = Folder });
+            }
+            Ui.Setting("SETTING_SaveLocation", SaveLocation);
+            Form = Ui.Run(() =>
+            {
+                var form = new MainForm();
+                form.Show();
+                Application.DoEvents();
+                return form;
+            });
+        }
+
+        public ListView Thumbnails { get { return Ui.Get<ListView>(Form, "thumbnailView"); } }
+
+        public T Field<T>(string name) { return Ui.Get<T>(Form, name); }
+
+        /// <summary>Imports files as the Open button does after its dialog.</summary>
+        public void Import(params string[] files)
+        {
+            Ui.Run(() =>
+            {
+                int count = 0;
+                foreach (string file in files)
+                {
+                    Ui.Call(Form, "ImportImage", count, file, files.Length, null);
+                }
+            });
+        }
+
+        public void Select(int index)
+        {
+            Ui.Run(() =>
+            {
+                Thumbnails.SelectedItems.Clear();
+                Thumbnails.Items[index].Selected = true;
+                Application.DoEvents();
+            });
+        }
+
+        public string Column(int item, int column)
+        {
+            return Ui.Run(() => Thumbnails.Items[item].SubItems[column].Text);
+        }
+
+        public void Dispose()
+        {
+            Ui.Run(() =>
+            {
+                Ui.StopAnswering();
+                Form.Close();
+                Form.Dispose();
+            });
+        }
+    }
+}
