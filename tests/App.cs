@@ -73,6 +73,8 @@ namespace MiFP.Tests
             {
                 Ui.StopAnswering();
                 Form.Close();
+                // The hidden window that scans are posted to goes too, so that the next MainForm's is found.
+                Ui.Get<Form>(Form, "receiveMessage").Dispose();
                 Form.Dispose();
             });
         }

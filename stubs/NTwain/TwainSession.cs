@@ -83,6 +83,7 @@ namespace NTwain
     {
         public const string GlassVariable = "MIFP_SCANNER_GLASS";
         private const int StripRows = 64;
+        private const float DefaultResolution = 500;
         private readonly TwainSession session;
 
         internal DataSource(TwainSession session, string name)
@@ -149,6 +150,11 @@ namespace NTwain
 
             using (picture)
             {
+                // A picture that carries no resolution is scanned at the scanner's 500 dpi.
+                if (picture.HorizontalResolution < 1 || picture.VerticalResolution < 1)
+                {
+                    picture.SetResolution(DefaultResolution, DefaultResolution);
+                }
                 session.ChangeState(6);
                 var ready = new TransferReadyEventArgs
                 {
