@@ -90,17 +90,25 @@ namespace MiFP.Tests
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form form in new List<Form>(ApplicationOpenForms()))
+                // Only the topmost dialog is answered, the one the user would see.
+                Form top = null;
+                foreach (Form form in ApplicationOpenForms())
                 {
                     if (form.Modal && form.Visible)
                     {
-                        string text = MessageText(form);
-                        seen.Add(text);
-                        if (!answer(form, text))
-                        {
-                            form.DialogResult = DialogResult.OK;
-                        }
+                        top = form;
                     }
+                }
+                if (top != null)
+                {
+                    timer.Stop();
+                    string text = MessageText(top);
+                    seen.Add(text);
+                    if (!answer(top, text))
+                    {
+                        top.DialogResult = DialogResult.OK;
+                    }
+                    timer.Start();
                 }
             };
             timer.Start();

@@ -1,0 +1,158 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Windows.Forms;
+using zeus;
+using Xunit;
+
+namespace MiFP.Tests
+{
+    public class DialogTests
+    {
+        [Fact]
+        public void SettingsRefuseAFolderThatCannotBeWrittenAndKeepLocationAndPresetsAfterARestart()
+        {
+            string location = Ui.NewFolder("location");
+            string folder;
+            using (var app = new App())
+            {
+                folder = app.Folder;
+                Ui.Run(() =>
+                {
+                    int step = 0;
+                    var said = Ui.AnswerDialogs((form, text) =>
+                    {
+                        if (!(form is SettingForm))
+                        {
+                            return false;
+                        }
+                        var box = Ui.Get<TextBox>(form, "saveLocationTextBox");
+                        if (step++ == 0)
+                        {
+                            box.Text = "/proc/no-such-folder";
+                        }
+                        else
+                        {
+                            box.Text = location;
+                            Ui.Get<NumericUpDown[]>(form, "manualUpDowns")[1].Value = 2.5M;
+                            Ui.Get<CheckBox[]>(form, "autoCheckBoxes")[1].Checked = true;
+                            Ui.Get<ComboBox[]>(form, "lampComboBoxes")[1].SelectedIndex = 1;
+                        }
+                        // Clicked once this answer has returned, so that the dialogs it opens are answered too.
+                        form.BeginInvoke(new MethodInvoker(() => Ui.Get<Button>(form, "okButton").PerformClick()));
+                        return true;
+                    });
+                    Ui.Call(app.Form, "settingBtn_Click", null, EventArgs.Empty);
+                    Assert.Contains(string.Format(MDLocalize.GetString("Msg_ChangeSaveLocation"), MDUtilities.APName), said);
+                });
+            }
+            using (var app = new App(folder))
+            {
+                // App points the save location at a folder of its own; the stored one was read before.
+                PresetProperties preset = app.Form.PresetList[1];
+                Assert.Equal(2.5f, preset.manualExposureTime);
+                Assert.Equal(1, preset.autoExposure);
+                Assert.Equal(1, preset.lampStatus);
+                Assert.Equal(0, app.Form.PresetList[0].lampStatus);
+            }
+            Ui.Setting("SETTING_SaveLocation", location);
+            Assert.Equal(location, Ui.Run(() => new SettingForm(null).GetCurrentSelectLocationPath()));
+        }
+
+        [Fact]
+        public void PresetClickMakesItTheCurrentOneAndUnchecksTheOthers()
+        {
+            using (var app = new App())
+            {
+                Ui.Run(() => Ui.Call(app.Form, "model3chkBox_Click", null, EventArgs.Empty));
+                Assert.Equal(2, (int)Ui.Setting("MAIN_Curr_PresetSettingIndex"));
+                Ui.Run(() =>
+                {
+                    Assert.True(app.Field<CheckBox>("model3chkBox").Checked);
+                    Assert.False(app.Field<CheckBox>("model1chkBox").Checked || app.Field<CheckBox>("model2chkBox").Checked || app.Field<CheckBox>("model4chkBox").Checked);
+                });
+            }
+        }
+
+        [Fact]
+        public void RemovingAFolderAsksAndWithAlsoDeleteItsFilesGo()
+        {
+            using (var app = new App())
+            {
+                File.WriteAllText(Path.Combine(app.Folder, "note.txt"), "x");
+                Ui.Run(() =>
+                {
+                    Ui.AnswerDialogs((form, text) =>
+                    {
+                        Ui.Get<RadioButton>(form, "deleteFilesRadioButton").Checked = true;
+                        return false;
+                    });
+                    Ui.Call(app.Form, "dirDeleteBtn_Click", null, EventArgs.Empty);
+                    Assert.Empty(app.Field<ListView>("directorylistView").Items);
+                });
+                Assert.False(Directory.Exists(app.Folder));
+                Assert.Equal((ushort)1, (ushort)Ui.Setting("DIRECTORY_Remove_Method"));
+            }
+        }
+
+        [Fact]
+        public void ClipWritesAGreyBitmapOfTheTurnedFrameAtTheChosenResolution()
+        {
+            Ui.Setting("PRINT_TYPE", 0);
+            using (var app = new App())
+            {
+                string tiff = Path.Combine(Ui.NewFolder("pictures"), "big.tif");
+                using (Bitmap picture = Ui.Picture(1000, 800, 500, false))
+                {
+                    picture.Save(tiff, ImageFormat.Tiff);
+                }
+                app.Import(tiff);
+                Ui.Run(() => app.Thumbnails.Items[0].SubItems[(int)IMAGEPROPERTY.IMAGE_ACUARIS_FINGER_ROTATE_ANGLE].Text = "30");
+                Ui.Run(() =>
+                {
+                    Ui.AnswerDialogs((form, text) =>
+                    {
+                        Ui.Get<ComboBox>(form, "resolutionComboBox").SelectedIndex = 1;
+                        return false;
+                    });
+                    Ui.Call(app.Form, "clipBtn_Click", null, EventArgs.Empty);
+                });
+                string clip = Directory.GetFiles(app.SaveLocation, "*_clip.bmp")[0];
+                using (var clipped = new Bitmap(clip))
+                {
+                    // The 500 x 500 frame at 500 dpi becomes 1000 x 1000 at 1000 ppi, in grey.
+                    Assert.Equal(new Size(1000, 1000), clipped.Size);
+                    Assert.Equal(PixelFormat.Format8bppIndexed, clipped.PixelFormat);
+                    Color centre = clipped.GetPixel(500, 500);
+                    Assert.True(centre.R == centre.G && centre.G == centre.B);
+                }
+                Assert.Equal(39370, BitConverter.ToInt32(File.ReadAllBytes(clip), 38));
+            }
+        }
+
+        [Fact]
+        public void HelpHandsTheReferenceToTheDesktopsOpener()
+        {
+            string bin = Ui.NewFolder("bin");
+            string handed = Path.Combine(bin, "handed.txt");
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + handed + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            try
+            {
+                using (var app = new App())
+                {
+                    Ui.Run(() => Ui.Call(app.Form, "helpBtn_Click", null, EventArgs.Empty));
+                    Assert.True(Ui.Run(() => Ui.PumpUntil(() => File.Exists(handed), 5000)));
+                    Assert.Equal(Path.Combine(Application.StartupPath, "Help", "Reference.pdf"), File.ReadAllText(handed).Trim());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+    }
+}
