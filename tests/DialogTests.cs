@@ -97,6 +97,29 @@ namespace MiFP.Tests
         }
 
         [Fact]
+        public void FolderBrowserOpensCentredOverTheMainWindow()
+        {
+            using (var app = new App())
+            {
+                Ui.Run(() =>
+                {
+                    app.Form.Location = new Point(0, 0);
+                    Rectangle dialog = Rectangle.Empty;
+                    Ui.AnswerDialogs((form, text) =>
+                    {
+                        dialog = form.Bounds;
+                        form.DialogResult = DialogResult.Cancel;
+                        return true;
+                    });
+                    Ui.Call(app.Form, "dirAddBtn_Click", null, EventArgs.Empty);
+                    Rectangle main = app.Form.Bounds;
+                    Assert.InRange(dialog.X + dialog.Width / 2, main.X + main.Width / 2 - 2, main.X + main.Width / 2 + 2);
+                    Assert.InRange(dialog.Y + dialog.Height / 2, main.Y + main.Height / 2 - 2, main.Y + main.Height / 2 + 2);
+                });
+            }
+        }
+
+        [Fact]
         public void ClipWritesAGreyBitmapOfTheTurnedFrameAtTheChosenResolution()
         {
             Ui.Setting("PRINT_TYPE", 0);

@@ -34,9 +34,17 @@ namespace MiFP.Tests
             return path;
         }
 
-        private static void UsePreset(App app, int index)
+        /// <summary>Clicks preset M(index+1), set to measure the exposure or to keep the scanner's.</summary>
+        private static void UsePreset(App app, int index, bool autoExposure)
         {
-            Ui.Run(() => Ui.Call(app.Form, "model" + (index + 1) + "chkBox_Click", null, EventArgs.Empty));
+            Ui.Run(() =>
+            {
+                PresetProperties preset = app.Form.PresetList[index];
+                preset.autoExposure = (ushort)(autoExposure ? 1 : 0);
+                preset.manualExposureTime = 1.0f;
+                app.Form.PresetList[index] = preset;
+                Ui.Call(app.Form, "model" + (index + 1) + "chkBox_Click", null, EventArgs.Empty);
+            });
         }
 
         private static bool WindowWorks(App app)
@@ -70,7 +78,7 @@ namespace MiFP.Tests
             Glass(400, 300);
             using (var app = new App())
             {
-                UsePreset(app, 0);
+                UsePreset(app, 0, true);
                 var said = Scan(app);
                 Assert.Empty(said);
                 Assert.Equal(1, Ui.Run(() => app.Thumbnails.Items.Count));
@@ -107,7 +115,7 @@ namespace MiFP.Tests
             Glass(200, 150);
             using (var app = new App())
             {
-                UsePreset(app, 1);
+                UsePreset(app, 1, false);
                 Ini.nTotalScanJobs = 2;
                 // Two scans in one second ask before a bitmap is replaced; Cancel keeps both.
                 Scan(app, (form, text) => { form.DialogResult = DialogResult.Cancel; return true; });
@@ -123,9 +131,9 @@ namespace MiFP.Tests
             Environment.SetEnvironmentVariable("MIFP_SCANNER_GLASS", null);
             using (var app = new App())
             {
-                UsePreset(app, 0);
+                UsePreset(app, 0, true);
                 Assert.Contains(MDLocalize.GetString("Msg_MeasureExpTimeFail"), Scan(app));
-                UsePreset(app, 1);
+                UsePreset(app, 1, false);
                 Assert.Contains("SetupTwain - filepath not exist!", Scan(app));
                 Assert.Equal(0, Ui.Run(() => app.Thumbnails.Items.Count));
                 Assert.Empty(Directory.GetFiles(app.SaveLocation));
@@ -138,7 +146,7 @@ namespace MiFP.Tests
             Glass(1500, 3000);
             using (var app = new App())
             {
-                UsePreset(app, 1);
+                UsePreset(app, 1, false);
                 var viewer = app.Field<DDPanBox.DDPanBox>("imageViewPicBox");
                 Ui.Run(() =>
                 {
