@@ -15,12 +15,14 @@ namespace zeus
         }
 
         /// <summary>
-        /// Shows the step and repaints at once, since the caller keeps the thread busy.
+        /// Shows the step and repaints at once, since the caller keeps the thread busy; the pending
+        /// messages are handled so that a splash just shown gets painted too.
         /// </summary>
         public void updatestring(string text)
         {
             this.stepLabel.Text = text;
             this.Refresh();
+            Application.DoEvents();
         }
     }
 }
