@@ -49,43 +49,4 @@ namespace zeus
             return icon;
         }
     }
-
-    /// <summary>
-    /// Items the main window adds to its system menu.
-    /// </summary>
-    public static class SysMenu
-    {
-        public const int SYSMENU_HELP_ID = 0x1000;
-        public const int SYSMENU_ABOUT_ID = 0x1001;
-    }
-
-    public static class AFISAPI
-    {
-        /// <summary>
-        /// File formats of saved scans; a finger image is saved as a bitmap (SaveImage's BMP code).
-        /// </summary>
-        public static class ScannedImageTypes
-        {
-            public const ushort FINGER_IMAGE = 2;
-        }
-    }
-
-    /// <summary>
-    /// Orders thumbnail groups by their header.
-    /// </summary>
-    public class ListViewGroupSorter : System.Collections.IComparer
-    {
-        private readonly System.Windows.Forms.SortOrder order;
-
-        public ListViewGroupSorter(System.Windows.Forms.SortOrder order)
-        {
-            this.order = order;
-        }
-
-        public int Compare(object x, object y)
-        {
-            int result = string.Compare(((System.Windows.Forms.ListViewGroup)x).Header, ((System.Windows.Forms.ListViewGroup)y).Header, StringComparison.CurrentCulture);
-            return order == System.Windows.Forms.SortOrder.Descending ? -result : result;
-        }
-    }
 }

@@ -1,18 +1,10 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Text;
 using System.Windows.Forms;
-using NTwain;
-using NTwain.Data;
-using VelmeBex;
 
 namespace zeus
 {
