@@ -15,15 +15,16 @@ namespace MiFP.Tests
         public readonly string Folder;
         public readonly string SaveLocation;
 
-        public App(string folder = null)
+        public App(string folder = null, params string[] otherFolders)
         {
             Folder = folder ?? Ui.NewFolder("folder");
             SaveLocation = Ui.NewFolder("save");
-            string config = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Torviza");
-            Directory.CreateDirectory(config);
-            using (Stream stream = File.Create(Path.Combine(config, "MiFP_Directory.dat")))
+            Directory.CreateDirectory(Path.GetDirectoryName(FoldersFile));
+            using (Stream stream = File.Create(FoldersFile))
             {
-                new BinaryFormatter().Serialize(stream, new DirectoryBucket { list = new ArrayList { Folder }, currentPath = Folder });
+                var list = new ArrayList { Folder };
+                list.AddRange(otherFolders);
+                new BinaryFormatter().Serialize(stream, new DirectoryBucket { list = list, currentPath = Folder });
             }
             Ui.Setting("SETTING_SaveLocation", SaveLocation);
             Form = Ui.Run(() =>
@@ -33,6 +34,20 @@ namespace MiFP.Tests
                 Application.DoEvents();
                 return form;
             });
+        }
+
+        private static string FoldersFile
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Torviza", "MiFP_Directory.dat"); }
+        }
+
+        /// <summary>The folder list the program saved.</summary>
+        public static DirectoryBucket SavedFolders()
+        {
+            using (Stream stream = File.OpenRead(FoldersFile))
+            {
+                return (DirectoryBucket)new BinaryFormatter().Deserialize(stream);
+            }
         }
 
         public ListView Thumbnails { get { return Ui.Get<ListView>(Form, "thumbnailView"); } }

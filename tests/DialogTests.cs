@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using zeus;
 using Xunit;
@@ -97,6 +98,30 @@ namespace MiFP.Tests
         }
 
         [Fact]
+        public void ClickingAFolderThatVanishedSaysSoAndDropsItForGood()
+        {
+            string vanished = Path.Combine(Ui.Root, "vanished-" + Guid.NewGuid().ToString("N"));
+            using (var app = new App(null, vanished))
+            {
+                Ui.Run(() =>
+                {
+                    var said = Ui.AnswerDialogs((form, text) => false);
+                    var folders = app.Field<ListView>("directorylistView");
+                    // A click on the folder's row, as Mono's list gets it in its item area.
+                    var items = Ui.Get<Control>(folders, "item_control");
+                    Rectangle row = folders.Items[1].Bounds;
+                    var click = new MouseEventArgs(MouseButtons.Left, 1, row.X + 4, row.Y + row.Height / 2, 0);
+                    Ui.Call(items, "OnMouseDown", click);
+                    Ui.Call(items, "OnMouseUp", click);
+                    Ui.PumpUntil(() => folders.Items.Count == 1, 3000);
+                    Assert.Contains(string.Format(MDLocalize.GetString("Msg_DirectoryNotExist"), vanished, MDUtilities.APName), said);
+                    Assert.Equal(new[] { app.Folder }, folders.Items.Cast<ListViewItem>().Select(i => i.ImageKey));
+                });
+                Assert.Equal(new[] { app.Folder }, App.SavedFolders().list.ToArray());
+            }
+        }
+
+        [Fact]
         public void FolderBrowserOpensCentredOverTheMainWindow()
         {
             using (var app = new App())
@@ -155,7 +180,7 @@ namespace MiFP.Tests
         }
 
         [Fact]
-        public void HelpHandsTheReferenceToTheDesktopsOpener()
+        public void HelpAndOpenFolderHandTheReferenceAndTheFolderToTheDesktopsOpener()
         {
             string bin = Ui.NewFolder("bin");
             string handed = Path.Combine(bin, "handed.txt");
@@ -170,6 +195,12 @@ namespace MiFP.Tests
                     Ui.Run(() => Ui.Call(app.Form, "helpBtn_Click", null, EventArgs.Empty));
                     Assert.True(Ui.Run(() => Ui.PumpUntil(() => File.Exists(handed), 5000)));
                     Assert.Equal(Path.Combine(Application.StartupPath, "Help", "Reference.pdf"), File.ReadAllText(handed).Trim());
+                    // "..." hands the selected folder to the same opener.
+                    File.Delete(handed);
+                    Ui.Run(() => Ui.AnswerDialogs((form, text) => false));
+                    Ui.Run(() => Ui.Call(app.Form, "dirOpenFolderBtn_Click", null, EventArgs.Empty));
+                    Assert.True(Ui.Run(() => Ui.PumpUntil(() => File.Exists(handed), 5000)));
+                    Assert.Equal(app.Folder, File.ReadAllText(handed).Trim());
                 }
             }
             finally

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using zeus;
 using Xunit;
 
@@ -58,12 +59,54 @@ namespace MiFP.Tests
                 Assert.Equal(new[] { "24", "1", "360", "120", "90", "500" }, Enumerable.Range(3, 6).Select(c => app.Column(2, c)));
                 Assert.Equal(new[] { "8", "0", "120", "120", "90", "500" }, Enumerable.Range(3, 6).Select(c => app.Column(3, c)));
                 Assert.Equal(4, Directory.GetFiles(folder, "*.raw").Length);
+                // The 120 x 90 picture is centred in its square thumbnail, with a margin above.
+                Ui.Run(() =>
+                {
+                    var thumbnail = (Bitmap)app.Field<ImageList>("thumbnailImageList").Images[0];
+                    Assert.Equal(0, thumbnail.GetPixel(48, 6).A);
+                    Assert.Equal(255, thumbnail.GetPixel(48, 48).A);
+                });
             }
             using (var app = new App(folder))
             {
                 string[] reloaded = Ui.Run(() => app.Thumbnails.Items.Cast<System.Windows.Forms.ListViewItem>().Select(i => i.ImageKey).ToArray());
                 Assert.Equal(keys, reloaded);
                 Assert.Equal(4, Ui.Run(() => app.Field<System.Collections.ArrayList>("original_thumbnailArrayList").Count));
+            }
+        }
+
+        [Fact]
+        public void AnEscapePressedBeforeTheOpenButtonDoesNotStopTheImport()
+        {
+            string jpeg, tiff, colourBmp, greyBmp;
+            MakePictures(out jpeg, out tiff, out colourBmp, out greyBmp);
+            using (var app = new App())
+            {
+                Ui.Run(() =>
+                {
+                    Ui.Call(app.Form, "MainForm_KeyDown", app.Form, new KeyEventArgs(Keys.Escape));
+                    Ui.AnswerDialogs((form, text) =>
+                    {
+                        // The file dialog: the picture's path in its name box, then Open.
+                        Controls(form).OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = tiff;
+                        form.BeginInvoke(new MethodInvoker(() => ((Button)form.AcceptButton).PerformClick()));
+                        return true;
+                    });
+                    Ui.Call(app.Form, "importBtn_Click", null, EventArgs.Empty);
+                });
+                Assert.Equal(1, Ui.Run(() => app.Thumbnails.Items.Count));
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control inner in Controls(child))
+                {
+                    yield return inner;
+                }
             }
         }
 

@@ -135,6 +135,12 @@ namespace MiFP.Tests
                 Assert.Contains(MDLocalize.GetString("Msg_MeasureExpTimeFail"), Scan(app));
                 UsePreset(app, 1, false);
                 Assert.Contains("SetupTwain - filepath not exist!", Scan(app));
+                // A scanner that was found but could not be opened is told as a missing one.
+                Ui.Run(() => Ui.Get<NTwain.TwainSession>(app.Form, "_twain").CurrentSource.Close());
+                var said = Ui.Run(() => Ui.AnswerDialogs((form, text) => false));
+                Ui.Run(() => Ui.Call(app.Form, "scanButton_Click", null, EventArgs.Empty));
+                Assert.Contains(string.Format(MDLocalize.GetString("Msg_DIInstalled"), MDUtilities.APName), said);
+                Assert.True(Ui.Run(() => WindowWorks(app)));
                 Assert.Equal(0, Ui.Run(() => app.Thumbnails.Items.Count));
                 Assert.Empty(Directory.GetFiles(app.SaveLocation));
             }
@@ -154,8 +160,10 @@ namespace MiFP.Tests
                     Ui.Call(app.Form, "scanButton_Click", null, EventArgs.Empty);
                     Assert.True(Ui.PumpUntil(() => Ui.Get<int>(viewer, "gradualRow") > 0));
                     Ui.Call(app.Form, "MainForm_KeyDown", app.Form, new KeyEventArgs(Keys.Escape));
-                    Assert.True(WindowWorks(app));
-                    Ui.PumpUntil(() => false, 3000);
+                    // The window comes back once the scanner has stopped, not before.
+                    Assert.False(WindowWorks(app));
+                    Assert.True(Ui.PumpUntil(() => WindowWorks(app)));
+                    Ui.PumpUntil(() => false, 1000);
                     Assert.True(WindowWorks(app));
                 });
                 Assert.Equal(0, Ui.Run(() => app.Thumbnails.Items.Count));

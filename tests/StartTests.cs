@@ -33,6 +33,27 @@ namespace MiFP.Tests
         }
 
         [Fact]
+        public void AVanishedCurrentFolderIsDroppedAndTheStartGoesOnWhole()
+        {
+            string vanished = Path.Combine(Ui.Root, "vanished-" + Guid.NewGuid().ToString("N"));
+            var said = Ui.Run(() => Ui.AnswerDialogs((form, text) => false));
+            using (var app = new App(vanished))
+            {
+                Assert.Equal(new[] { string.Format(MDLocalize.GetString("Msg_DirectoryNotExist"), vanished, MDUtilities.APName) }, said);
+                Ui.Run(() =>
+                {
+                    Assert.Empty(app.Field<ListView>("directorylistView").Items);
+                    // The progress bar is hidden at the constructor's end.
+                    Assert.False(app.Field<ProgressBar>("progressBar").Visible);
+                });
+                DirectoryBucket saved = App.SavedFolders();
+                Assert.Empty(saved.list);
+                Assert.Equal("", saved.currentPath);
+                Assert.False(Directory.Exists(vanished));
+            }
+        }
+
+        [Fact]
         public void AnotherRunningInstanceIsDetected()
         {
             string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");

@@ -76,6 +76,27 @@ namespace MiFP.Tests
         }
 
         [Fact]
+        public void DeleteRemovesTheSelectedImagesRawFileAndThumbnail()
+        {
+            using (var app = AppWithPictures(2))
+            {
+                app.Select(0);
+                string key = Ui.Run(() => app.Thumbnails.Items[0].ImageKey);
+                string raw = Path.Combine(app.Folder, app.Column(0, 2) + ".raw");
+                Assert.True(File.Exists(raw));
+                Ui.Run(() => Ui.Call(app.Form, "deleteBtn_Click", null, EventArgs.Empty));
+                Assert.False(File.Exists(raw));
+                Assert.Single(Directory.GetFiles(app.Folder, "*.raw"));
+                Ui.Run(() =>
+                {
+                    Assert.Single(app.Thumbnails.Items);
+                    Assert.NotEqual(key, app.Thumbnails.Items[0].ImageKey);
+                    Assert.False(app.Field<ImageList>("thumbnailImageList").Images.ContainsKey(key));
+                });
+            }
+        }
+
+        [Fact]
         public void MovedAndTurnedFingerFrameIsKeptAndThePalmFrameStaysUpright()
         {
             using (var app = AppWithPictures(2))

@@ -151,21 +151,34 @@ namespace zeus
         }
 
         /// <summary>
-        /// The image scaled to fit width x height, its aspect kept.
+        /// Opens a file or folder with the desktop's application for it. Mono's shell execute
+        /// hands neither to the desktop's opener, so the opener is called by name there.
+        /// </summary>
+        public static void OpenWithShell(string path)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                System.Diagnostics.Process.Start("xdg-open", "\"" + path + "\"");
+            }
+            else
+            {
+                System.Diagnostics.Process.Start(path);
+            }
+        }
+
+        /// <summary>
+        /// The image scaled to width x height.
         /// </summary>
         public static Bitmap imageResize(Image image, int width, int height, PixelFormat pixelFormat, InterpolationMode interpolation, SmoothingMode smoothing, PixelOffsetMode pixelOffset)
         {
-            float ratio = Math.Min((float)width / image.Width, (float)height / image.Height);
-            int w = Math.Max(1, (int)(image.Width * ratio));
-            int h = Math.Max(1, (int)(image.Height * ratio));
-            Bitmap result = new Bitmap(w, h, pixelFormat);
+            Bitmap result = new Bitmap(width, height, pixelFormat);
             result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
             using (Graphics g = Graphics.FromImage(result))
             {
                 g.InterpolationMode = interpolation;
                 g.SmoothingMode = smoothing;
                 g.PixelOffsetMode = pixelOffset;
-                g.DrawImage(image, 0, 0, w, h);
+                g.DrawImage(image, 0, 0, width, height);
             }
             return result;
         }

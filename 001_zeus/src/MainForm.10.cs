@@ -19,7 +19,7 @@ namespace zeus
         {
             Log.EscapeChar("\n");
             Log.Write("scanButton_Click Start");
-            if (_twain == null)
+            if (_twain == null || _twain.CurrentSource == null)
             {
                 MessageBox.Show(string.Format(MDLocalize.GetString("Msg_DIInstalled"), MDUtilities.APName), MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 Log.Write("scanButton_Click End : no scanner");
@@ -68,14 +68,15 @@ namespace zeus
         }
 
         /// <summary>
-        /// Escape during a scan: pending transfers are cancelled, no further pass or job starts and
-        /// the window works again.
+        /// Escape during a scan: pending transfers are cancelled and no further pass or job starts;
+        /// the SourceDisabled handler ends the job and gives the window back once the scanner has
+        /// stopped.
         /// </summary>
         private void SetESCAbort()
         {
             Log.Write("SetESCAbort Start");
             _stopScan = true;
-            AbortScanJob();
+            this.nScanJobsNumLeft = 0;
             Log.Write("SetESCAbort End");
         }
 

@@ -455,10 +455,10 @@ namespace zeus
         {
             try
             {
-                string help = Path.Combine(Application.StartupPath, "Help\\Reference.pdf");
+                string help = Path.Combine(Application.StartupPath, "Help", "Reference.pdf");
                 // Opens the PDF with the shell's associated application. If the file is missing or
                 // no viewer is registered, the exception is shown in a message box.
-                System.Diagnostics.Process.Start(help);
+                MDUtilities.OpenWithShell(help);
             }
             catch (Exception ex)
             {

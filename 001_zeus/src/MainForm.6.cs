@@ -263,6 +263,8 @@ namespace zeus
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     Log.Write("import Process Start");
+                    // Only an Escape pressed during this import stops it.
+                    isEscapePress = false;
                     // Remembers the folder of the first chosen file for the next dialog. FileNames
                     // is non-empty whenever the dialog returns OK.
                     Properties.Settings.Default.OPEN_Directory = Path.GetDirectoryName(openFileDialog.FileNames[0]);

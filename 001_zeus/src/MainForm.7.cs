@@ -139,7 +139,7 @@ namespace zeus
 						if (itm.Selected == true)
 						{
 							//在Windows Explorer開啟含有多張圖形的目錄:
-							System.Diagnostics.Process.Start(itm.ImageKey);
+							MDUtilities.OpenWithShell(itm.ImageKey);
 						}
 					}
 				}
@@ -173,12 +173,19 @@ namespace zeus
 
 						string selectedImageKey = directorylistView.SelectedItems[0].ImageKey;
 
-						directoryBucket.list.Remove(selectedImageKey);
-						directorylistView.Items.Remove(directorylistView.SelectedItems[0]);
-						directoryLargeImageList.Images.RemoveByKey(selectedImageKey);
-						directorySmallImageList.Images.RemoveByKey(selectedImageKey);
-						directorylistView.Update();
-						SaveDirectory();
+						// Mono's ListView is still selecting the item when this event comes and fails
+						// on an item removed under it, so the folder is removed once that is done.
+						directorylistView.BeginInvoke(new Action(() =>
+						{
+							directoryBucket.list.Remove(selectedImageKey);
+							// Only the vanished folder was selected, so no folder is current now.
+							directoryBucket.currentPath = string.Empty;
+							directorylistView.Items.RemoveByKey(selectedImageKey);
+							directoryLargeImageList.Images.RemoveByKey(selectedImageKey);
+							directorySmallImageList.Images.RemoveByKey(selectedImageKey);
+							directorylistView.Update();
+							SaveDirectory();
+						}));
 					}
 					else
 					{

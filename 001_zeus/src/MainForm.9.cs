@@ -168,23 +168,7 @@ namespace zeus
         private void helpBtn_Click(object sender, EventArgs e)
         {
             Log.Write("helpBtn_Click Start");
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
-            {
-                // Mono's shell execute does not hand a document to the desktop's opener, so the
-                // opener is called by name there.
-                try
-                {
-                    System.Diagnostics.Process.Start("xdg-open", "\"" + Path.Combine(Application.StartupPath, "Help", "Reference.pdf") + "\"");
-                }
-                catch (Exception ex)
-                {
-                    MessageBox.Show(this, ex.Message, MDUtilities.twainAPName, MessageBoxButtons.OK);
-                }
-            }
-            else
-            {
-                buttonHelp_Click();
-            }
+            buttonHelp_Click();
             Log.Write("helpBtn_Click End");
         }
         #endregion

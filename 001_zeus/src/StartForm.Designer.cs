@@ -26,7 +26,6 @@ namespace zeus
             this.Name = "StartForm";
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.TopMost = true;
             this.ResumeLayout(false);
         }
     }
