@@ -176,6 +176,28 @@ namespace MiFP.Tests
                     Assert.True(centre.R == centre.G && centre.G == centre.B);
                 }
                 Assert.Equal(39370, BitConverter.ToInt32(File.ReadAllBytes(clip), 38));
+
+                // An 8-bit grey source is resized too: 200 x 100 at 250 dpi gives 80 x 40 at 100.
+                string grey = Path.Combine(Ui.NewFolder("pictures"), "grey.bmp");
+                using (Bitmap picture = Ui.Picture(200, 100, 500, true))
+                {
+                    Ui.SaveGreyBmp(picture, grey);
+                }
+                string greyClip = Path.Combine(app.SaveLocation, "grey_clip.bmp");
+                Ui.Run(() =>
+                {
+                    var said = Ui.AnswerDialogs((form, text) => false);
+                    using (var source = new Bitmap(grey))
+                    {
+                        source.SetResolution(250, 250);
+                        app.Form.AlmedexResizeClipImage(source, 100, greyClip);
+                    }
+                    Assert.Empty(said);
+                });
+                using (var clipped = new Bitmap(greyClip))
+                {
+                    Assert.Equal(new Size(80, 40), clipped.Size);
+                }
             }
         }
 

@@ -58,6 +58,8 @@ namespace MiFP.Tests
                 Assert.Equal(new[] { "24", "1", "360", "120", "90", jpegDpi }, Enumerable.Range(3, 6).Select(c => app.Column(0, c)));
                 Assert.Equal(new[] { "24", "1", "360", "120", "90", "500" }, Enumerable.Range(3, 6).Select(c => app.Column(2, c)));
                 Assert.Equal(new[] { "8", "0", "120", "120", "90", "500" }, Enumerable.Range(3, 6).Select(c => app.Column(3, c)));
+                // The filter column holds the filter setting.
+                Assert.Equal(Ui.Setting("IP_CLOTH_Filter").ToString(), app.Column(0, (int)IMAGEPROPERTY.IMAGE_IP_FILTER));
                 Assert.Equal(4, Directory.GetFiles(folder, "*.raw").Length);
                 // The 120 x 90 picture is centred in its square thumbnail, with a margin above.
                 Ui.Run(() =>

@@ -135,6 +135,10 @@ namespace MiFP.Tests
                 Assert.Contains(MDLocalize.GetString("Msg_MeasureExpTimeFail"), Scan(app));
                 UsePreset(app, 1, false);
                 Assert.Contains("SetupTwain - filepath not exist!", Scan(app));
+                // A picture one row high leaves no room for the ruler.
+                Glass(200, 1);
+                Assert.Contains("SetupTwain - drawRulerOnWholeImage failed!", Scan(app));
+                Environment.SetEnvironmentVariable("MIFP_SCANNER_GLASS", null);
                 // A scanner that was found but could not be opened is told as a missing one.
                 Ui.Run(() => Ui.Get<NTwain.TwainSession>(app.Form, "_twain").CurrentSource.Close());
                 var said = Ui.Run(() => Ui.AnswerDialogs((form, text) => false));

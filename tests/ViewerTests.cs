@@ -140,6 +140,94 @@ namespace MiFP.Tests
             }
         }
 
+        /// <summary>A grey 24-bit picture of samples 40..79.</summary>
+        private static Bitmap Samples(int width, int height)
+        {
+            var bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+            bitmap.SetResolution(500, 500);
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    int v = 40 + (x + y) % 40;
+                    bitmap.SetPixel(x, y, Color.FromArgb(v, v, v));
+                }
+            }
+            return bitmap;
+        }
+
+        [Fact]
+        public void AutoLevelStretchesTheFramedAreaAndLeavesTheRest()
+        {
+            string greyFile = Path.Combine(Ui.NewFolder("pictures"), "grey.bmp");
+            using (Bitmap samples = Samples(101, 60))
+            {
+                Ui.SaveGreyBmp(samples, greyFile);
+            }
+            using (var app = new App())
+            {
+                Ui.Run(() =>
+                {
+                    var said = Ui.AnswerDialogs((form, text) => false);
+                    // A 31 pixel wide box, whose 24-bit rows are padded to 96 bytes.
+                    using (Bitmap source = Samples(101, 60))
+                    using (var levelled = (Bitmap)app.Form.AutoLevelOnImage(source, new Rectangle(10, 10, 31, 20), 0))
+                    {
+                        Assert.NotEqual(source.GetPixel(25, 20), levelled.GetPixel(25, 20));
+                        Assert.Equal(source.GetPixel(41, 15), levelled.GetPixel(41, 15));
+                    }
+                    // A turned frame whose box starts left of and above the picture.
+                    using (Bitmap source = Samples(101, 60))
+                    using (var levelled = (Bitmap)app.Form.AutoLevelOnImage(source, new Rectangle(2, 2, 30, 20), 30))
+                    {
+                        Assert.NotEqual(source.GetPixel(17, 12), levelled.GetPixel(17, 12));
+                    }
+                    // An 8-bit grey picture.
+                    using (var source = new Bitmap(greyFile))
+                    {
+                        Assert.Equal(PixelFormat.Format8bppIndexed, source.PixelFormat);
+                        source.SetResolution(500, 500);
+                        using (var levelled = (Bitmap)app.Form.AutoLevelOnImage(source, new Rectangle(10, 10, 31, 20), 0))
+                        {
+                            Assert.NotEqual(source.GetPixel(25, 20).R, levelled.GetPixel(25, 20).R);
+                        }
+                    }
+                    Assert.Empty(said);
+                });
+            }
+        }
+
+        [Fact]
+        public void ARawWithPaddedRowsLoadsStraight()
+        {
+            string raw = Path.Combine(Ui.NewFolder("padded"), "padded.raw");
+            var header = RawFile.Header(30, 20, true, 500);
+            header.dwRowBytes = 92;
+            byte[] rows = new byte[92 * 20];
+            for (int y = 0; y < 20; y++)
+            {
+                for (int x = 0; x < 30; x++)
+                {
+                    rows[y * 92 + x * 3] = (byte)(x * 8);
+                    rows[y * 92 + x * 3 + 1] = (byte)(y * 12);
+                    rows[y * 92 + x * 3 + 2] = 100;
+                }
+            }
+            RawFile.Write("plain product", raw, header, rows, 20);
+            using (var app = new App())
+            {
+                Ui.Run(() =>
+                {
+                    var info = new SD_AlmedexRawImgHeader { dwHeaderSize = 608, wDepth = 24, wFormat = 1, dwRowBytes = 92, dwWidth = 30, dwHeight = 20, XResolution = 500, YResolution = 500 };
+                    using (var image = (Bitmap)app.Form.AlmedexRawResized_IAPPIPRESIZE(raw, info, 96, 96, PixelFormat.Format24bppRgb))
+                    {
+                        Assert.Equal(Color.FromArgb(29 * 8, 19 * 12, 100), image.GetPixel(29, 19));
+                        Assert.Equal(Color.FromArgb(5 * 8, 10 * 12, 100), image.GetPixel(5, 10));
+                    }
+                });
+            }
+        }
+
         [Fact]
         public void CropRectanglesAreMovedAndCutIntoTheImage()
         {

@@ -190,6 +190,7 @@ namespace zeus {
             // index pairing.
             original_thumbnailArrayList.Add(MDUtilities.imageResize(image, thumbNailSize, thumbNailSize, System.Drawing.Imaging.PixelFormat.Format32bppArgb, System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic, System.Drawing.Drawing2D.SmoothingMode.HighQuality, System.Drawing.Drawing2D.PixelOffsetMode.HighQuality));
             thumbnailImageList.Images.Add(imagename, GetThumbNail((Bitmap)original_thumbnailArrayList[(original_thumbnailArrayList.Count - 1)], thumbNailSize, thumbNailSize, thumbBorderColor, image.Width, image.Height, 0));
+            image.Dispose();
 
             //set the culture for date and time:
             CultureInfo ci = CultureInfo.CreateSpecificCulture("en-US");
@@ -204,7 +205,7 @@ namespace zeus {
             thumbnailView.Items.Add(item);
 
             UpdateThumbnailView();
-            thumbnailView.Items[thumbnailView.Items.Count - 1].EnsureVisible();
+            item.EnsureVisible();
 
             lastIndexofthumbnails++;
             Log.Write("AddImage End");
@@ -308,7 +309,8 @@ namespace zeus {
 
             string current_time = "";
             // Default file name is the current time as fourteen digits, year through second.
-            current_time = String.Format("{0:0000}{1:00}{2:00}{3:00}{4:00}{5:00}", System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day, System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
+            System.DateTime now = System.DateTime.Now;
+            current_time = String.Format("{0:0000}{1:00}{2:00}{3:00}{4:00}{5:00}", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
 
             System.Windows.Forms.SaveFileDialog savedlg = new System.Windows.Forms.SaveFileDialog();
             savedlg.FileName = current_time;
@@ -343,6 +345,7 @@ namespace zeus {
             // Only the first selected item is exported. Existing files are not checked here, since
             // the save dialog asks before overwriting.
             SaveImage(thumbnailView.SelectedItems[0], savedlg.FileName, fileformat, Ini.isshowexportprogress, false);
+            savedlg.Dispose();
             this.Enabled = true;
             this.Cursor = Cursors.Default;
 

@@ -165,8 +165,8 @@ namespace zeus
                         message += "\n\n" + string.Format("Error : {0}", ret) + "\n\n" + string.Format("({0})", path);
                         // An owner form that is maximized and TopMost keeps the dialog in front of
                         // the progress window, which was hidden just before.
-                        MessageBox.Show(new Form() { WindowState = FormWindowState.Maximized, TopMost = true }, message,
-                                                MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        using (Form owner = new Form() { WindowState = FormWindowState.Maximized, TopMost = true })
+                            MessageBox.Show(owner, message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 
                         // A partial output from a failed conversion is removed, so that it never
                         // shows up as a thumbnail in the working folder.
@@ -215,8 +215,8 @@ namespace zeus
                                     break;
                                 }
                         }
-                        MessageBox.Show(new Form() { WindowState = FormWindowState.Maximized, TopMost = true }, message,
-                                                MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        using (Form owner = new Form() { WindowState = FormWindowState.Maximized, TopMost = true })
+                            MessageBox.Show(owner, message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 
                         if (File.Exists(fileName))
                         {
@@ -385,6 +385,8 @@ namespace zeus
         /// </summary>
         public Image LoadCropArea(string rawfilename, Rectangle croprect, UInt16 srcDepth, UInt16 srcFormat, UInt32 srcRowBytes, Int64 dataposition, PixelFormat outpixelformat = PixelFormat.Undefined)
         {
+            FileStream fs = null;
+            Bitmap bitmap = null;
             try
             {
                 Log.Write("LoadCropArea Start");
@@ -420,9 +422,9 @@ namespace zeus
                 // pixels wide reads 300 bytes.
                 int lineCount = (srcFormat == 1 && srcDepth == 24) ? width * 3 : width;
 
-                FileStream fs = new FileStream(rawfilename, FileMode.Open, FileAccess.Read);
+                fs = new FileStream(rawfilename, FileMode.Open, FileAccess.Read);
 
-                Bitmap bitmap = new Bitmap(width, height, outpixelformat);
+                bitmap = new Bitmap(width, height, outpixelformat);
 
                 BitmapData bmpData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, bitmap.PixelFormat);
 
@@ -598,6 +600,11 @@ namespace zeus
             catch (Exception e)
             {
                 Log.Write(string.Format("LoadCropArea End : {0}", e.Message));
+                // The file and the half-made bitmap are released before null is returned.
+                if (fs != null)
+                    fs.Close();
+                if (bitmap != null)
+                    bitmap.Dispose();
                 MessageBox.Show(null, e.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
             }

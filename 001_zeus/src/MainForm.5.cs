@@ -310,6 +310,8 @@ namespace zeus
                 // The pen is 2 pixels wide and centred on the edge, so only its inner half shows
                 // inside the bitmap.
                 thumbNailGraphic.DrawRectangle(blackPen, 0, 0, Thumb_img.Width, Thumb_img.Height);
+                blackPen.Dispose();
+                thumbNailGraphic.Dispose();
                 return Thumb_img;
             }
             catch (Exception ex)
@@ -468,8 +470,8 @@ namespace zeus
 
         private void buttonAbout_Click()
         {
-            AboutBox aboutBox = new zeus.AboutBox();
-            aboutBox.ShowDialog();
+            using (AboutBox aboutBox = new zeus.AboutBox())
+                aboutBox.ShowDialog();
         }
         #endregion
 

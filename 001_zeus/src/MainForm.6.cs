@@ -70,6 +70,7 @@ namespace zeus
                 newListViewItem.SubItems.Insert(13, new ListViewItem.ListViewSubItem(newListViewItem, ip_smoothing_preserveDetail));
                 // Auto-crop is always stored as off, whatever the caller holds.
                 newListViewItem.SubItems.Insert(14, new ListViewItem.ListViewSubItem(newListViewItem, "0"));  //ip_autocrop_enable
+                newListViewItem.SubItems.Insert(15, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter != null ? ip_filter : Properties.Settings.Default.IP_CLOTH_Filter.ToString()));
                 // The luminosity and detail-enhancement intensities fall back to the same
                 // IP_CLOTH_FilterIntensity default when null.
                 newListViewItem.SubItems.Insert(16, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_luminosity_intensity != null  ? ip_filter_luminosity_intensity: Properties.Settings.Default.IP_CLOTH_FilterIntensity.ToString()));
@@ -227,6 +228,8 @@ namespace zeus
         private void importBtn_Click(object sender, EventArgs e)
         {
             Log.Write("importButton_Click Start");
+            string oldCD = null;
+            OpenFileDialog openFileDialog = null;
             try
             {
                 // The form is disabled for the whole import so no other action runs during it.
@@ -244,8 +247,8 @@ namespace zeus
                 }
                 // The file dialog can change the process working directory, so it is saved here
                 // and restored after the dialog closes.
-                string oldCD = System.IO.Directory.GetCurrentDirectory();
-                OpenFileDialog openFileDialog = new OpenFileDialog()
+                oldCD = System.IO.Directory.GetCurrentDirectory();
+                openFileDialog = new OpenFileDialog()
                 {
                     ShowHelp = true,
                     Multiselect = true,
@@ -305,10 +308,16 @@ namespace zeus
             }
             catch (Exception ex)
             {
+                // The dialog and the working directory are given back on this path too.
+                if (openFileDialog != null)
+                    openFileDialog.Dispose();
+                if (oldCD != null)
+                    System.IO.Directory.SetCurrentDirectory(oldCD);
                 douProgress.Hide();
                 // The message box gets a fresh topmost maximized owner so it shows in front even
                 // while this form is disabled.
-                MessageBox.Show(new Form() { WindowState = FormWindowState.Maximized, TopMost = true } , ex.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                using (Form owner = new Form() { WindowState = FormWindowState.Maximized, TopMost = true })
+                    MessageBox.Show(owner, ex.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.Enabled = true;
                 this.Cursor = Cursors.Default;
                 isEscapePress = false;
@@ -462,6 +471,7 @@ namespace zeus
                     if (icon != null)
                     {
                         image = icon.ToBitmap();
+                        icon.Dispose();
                     }
                     else
                     {

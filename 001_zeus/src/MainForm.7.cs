@@ -346,7 +346,10 @@ namespace zeus
 			
 			try
 			{
-				rtnImage = (Image)image.Clone();
+				// Graphics cannot draw on an indexed bitmap, so an 8-bit grey image is levelled on a
+				// 32-bit copy of the same resolution.
+				rtnImage = (image.PixelFormat & PixelFormat.Indexed) != 0 ? new Bitmap(image) : (Image)image.Clone();
+				((Bitmap)rtnImage).SetResolution(image.HorizontalResolution, image.VerticalResolution);
 
 				//是否要儲存檔案方便Debug
 				bool bisSaveImage = false;
@@ -362,13 +365,19 @@ namespace zeus
 				Rectangle bigrect = new Rectangle(rectCropFrame.Left - (int)((newSize.Width - rectCropFrame_width) / 2), rectCropFrame.Top - (int)((newSize.Height - rectCropFrame_height) / 2),newSize.Width, newSize.Height);
 
 				// Shift the bounding box back inside the image when it runs past the right edge,
-				// clamping to 0 when the box is wider than the image. Only the right and bottom
-				// edges are handled here; a box starting at a negative X or Y is left as it is.
+				// clamping to 0 when the box is wider than the image, and likewise at the bottom. A
+				// box starting at a negative X or Y is moved to 0.
 				if (bigrect.X + bigrect.Width > rtnImage.Width)
 					bigrect.X = (rtnImage.Width - bigrect.Width) >= 0 ? (rtnImage.Width - bigrect.Width) : 0;
 
 				if (bigrect.Y + bigrect.Height > rtnImage.Height)
 					bigrect.Y = (rtnImage.Height - bigrect.Height) >= 0 ? (rtnImage.Height - bigrect.Height) : 0;
+
+				if (bigrect.X < 0)
+					bigrect.X = 0;
+
+				if (bigrect.Y < 0)
+					bigrect.Y = 0;
 
 				//  获取大图:
 				bigImage = (Bitmap)((Bitmap)rtnImage).Clone(bigrect, rtnImage.PixelFormat);
@@ -537,17 +546,20 @@ namespace zeus
 				}
 				else
 				{
-					return image;
+					bigImage.UnlockBits(bigImageData_2);
+					((Bitmap)rtnImage).UnlockBits(rtnImageData);
+					return rtnImage;
 				}
 
 				srcPtr = bigImageData_2.Scan0;
 				destinationPtr = IntPtr.Add(rtnImageData.Scan0, bigrect.Y * rtnImageData.Stride + bigrect.X * pixelSize);
 
-				pixelData = new byte[bigImageData_2.Stride];
+				// Only the box's own pixels are copied, not the padding at the end of each row.
+				pixelData = new byte[bigImageData_2.Width * pixelSize];
 				for (int i = 0; i < bigImageData_2.Height; i++)
 				{
-					Marshal.Copy(srcPtr, pixelData, 0, bigImageData_2.Stride);
-					Marshal.Copy(pixelData, 0, destinationPtr, bigImageData_2.Stride);
+					Marshal.Copy(srcPtr, pixelData, 0, pixelData.Length);
+					Marshal.Copy(pixelData, 0, destinationPtr, pixelData.Length);
 					srcPtr = IntPtr.Add(srcPtr, bigImageData_2.Stride);
 					destinationPtr = IntPtr.Add(destinationPtr, rtnImageData.Stride);
 				}

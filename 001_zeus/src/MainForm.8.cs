@@ -325,6 +325,8 @@ namespace zeus
             if (File.Exists(datfileName))
             {
                 System.IO.FileStream fileStream = new System.IO.FileStream(datfileName, FileMode.Open);
+                // The stream is closed however the read ends, a throwing Deserialize included.
+                using (fileStream)
                 if (fileStream != null)
                 {
                     //read head

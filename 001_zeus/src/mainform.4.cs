@@ -24,6 +24,7 @@ namespace zeus
         {
             Log.Write("AlmedexRawResized_IAPPIPRESIZE Start");
             IntPtr hResize = IntPtr.Zero;
+            IntPtr unmanagedPointer = IntPtr.Zero;
             Image dstImage = null;
 
             try
@@ -110,9 +111,9 @@ namespace zeus
                                                     // are swapped. Rows are written at
                                                     // bitmapData.Stride, which GDI+ pads to a multiple
                                                     // of 4 bytes.
-                                                    bmpBuf[y * bitmapData.Stride + x * 3 + 0] = srcBuf[y * dstRealWidth * 3 + offsetsrc + 2];
-                                                    bmpBuf[y * bitmapData.Stride + x * 3 + 1] = srcBuf[y * dstRealWidth * 3 + offsetsrc + 1];
-                                                    bmpBuf[y * bitmapData.Stride + x * 3 + 2] = srcBuf[y * dstRealWidth * 3 + offsetsrc + 0];
+                                                    bmpBuf[y * bitmapData.Stride + x * 3 + 0] = srcBuf[y * dwBitRowBytes + offsetsrc + 2];
+                                                    bmpBuf[y * bitmapData.Stride + x * 3 + 1] = srcBuf[y * dwBitRowBytes + offsetsrc + 1];
+                                                    bmpBuf[y * bitmapData.Stride + x * 3 + 2] = srcBuf[y * dwBitRowBytes + offsetsrc + 0];
                                                 }
                                             }
                                             Marshal.Copy(bmpBuf, 0, bitmapData.Scan0, bitmapData.Height * bitmapData.Stride);
@@ -132,9 +133,9 @@ namespace zeus
                                                     // Alpha is set to 255 so the colour image comes out
                                                     // fully opaque instead of transparent.
                                                     bmpBuf[y * bitmapData.Stride + offsetdst + 3] = 255;	// Alpha
-                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 2] = srcBuf[y * dstRealWidth * 3 + offsetsrc + 0]; // R
-                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 1] = srcBuf[y * dstRealWidth * 3 + offsetsrc + 1]; // G
-                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 0] = srcBuf[y * dstRealWidth * 3 + offsetsrc + 2]; // B
+                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 2] = srcBuf[y * dwBitRowBytes + offsetsrc + 0]; // R
+                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 1] = srcBuf[y * dwBitRowBytes + offsetsrc + 1]; // G
+                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 0] = srcBuf[y * dwBitRowBytes + offsetsrc + 2]; // B
                                                 }
                                             }
                                             Marshal.Copy(bmpBuf, 0, bitmapData.Scan0, bitmapData.Height * bitmapData.Stride);
@@ -158,9 +159,9 @@ namespace zeus
                                                     // where adding 50 rounds to nearest. For example,
                                                     // R=200, G=100, B=50 gives (6000+5900+550+50)/100 =
                                                     // 125.
-                                                    bmpBuf[x] = (byte)((srcBuf[y * dstRealWidth * 3 + offsetsrc + 0] * 30 + 
-                                                                        srcBuf[y * dstRealWidth * 3 + offsetsrc + 1] * 59 + 
-                                                                        srcBuf[y * dstRealWidth * 3 + offsetsrc + 2] * 11 + 50) / 100);
+                                                    bmpBuf[x] = (byte)((srcBuf[y * dwBitRowBytes + offsetsrc + 0] * 30 + 
+                                                                        srcBuf[y * dwBitRowBytes + offsetsrc + 1] * 59 + 
+                                                                        srcBuf[y * dwBitRowBytes + offsetsrc + 2] * 11 + 50) / 100);
                                                 }
                                                 // One stride-sized row buffer is reused for every
                                                 // row. The bitmap pointer moves by Stride, so
@@ -191,7 +192,7 @@ namespace zeus
                                                     // giving a neutral grey colour pixel.
                                                     bmpBuf[y * bitmapData.Stride + offsetdst + 2] =
                                                     bmpBuf[y * bitmapData.Stride + offsetdst + 1] =
-                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 0] = srcBuf[y * dstRealWidth + x];
+                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 0] = srcBuf[y * dwBitRowBytes + x];
                                                 }
                                             }
                                             Marshal.Copy(bmpBuf, 0, bitmapData.Scan0, bitmapData.Height * bitmapData.Stride);
@@ -209,7 +210,7 @@ namespace zeus
                                                     bmpBuf[y * bitmapData.Stride + offsetdst + 3] = 255;	// Alpha
                                                     bmpBuf[y * bitmapData.Stride + offsetdst + 2] =
                                                     bmpBuf[y * bitmapData.Stride + offsetdst + 1] =
-                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 0] = srcBuf[y * dstRealWidth + x];
+                                                    bmpBuf[y * bitmapData.Stride + offsetdst + 0] = srcBuf[y * dwBitRowBytes + x];
                                                 }
                                             }
                                             Marshal.Copy(bmpBuf, 0, bitmapData.Scan0, bitmapData.Height * bitmapData.Stride);
@@ -284,7 +285,7 @@ namespace zeus
                                     // that size and passed to every later call for this file.
                                     uint nResizeNego = NativeMethods.APPIPLIB.RESIZEAPI_ALMEDEXNegotiate(hResize, 1, rawfilename, dstRealWidth, dstRealHeight);
                                     Log.Write("AlmedexRawResized_IAPPIPRESIZE : RESIZEAPI_ALMEDEXNegotiate End");
-                                    IntPtr unmanagedPointer = Marshal.AllocHGlobal((int)nResizeNego);
+                                    unmanagedPointer = Marshal.AllocHGlobal((int)nResizeNego);
 
                                     Bitmap bitmap = null;
                                     // A zero result from negotiate means the session cannot go on.
@@ -317,10 +318,10 @@ namespace zeus
                                             {
                                                 // Each Run call fills the start of dstBuf with the
                                                 // next group of output rows and returns how many
-                                                // rows it wrote. A negative value means failure and
-                                                // ends the loop.
+                                                // rows it wrote. No rows, or a negative value, means
+                                                // failure and ends the loop.
                                                 nRet2 = NativeMethods.APPIPLIB.RESIZEAPI_ALMEDEXRun(hResize, unmanagedPointer, dstBuf);
-                                                if (nRet2 < 0) break;
+                                                if (nRet2 <= 0) break;
 
                                                 if (wFormat == 1 && wDepth == 24)
                                                 {
@@ -483,6 +484,7 @@ namespace zeus
                                             if (nRet2 <= 0 || scanOffset != dstRealHeight)
                                             {
                                                 MessageBox.Show("RESIZEAPI_ALMEDEXRun() failed!", MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                bitmap.Dispose();
                                             }
                                             else
                                             {
@@ -505,16 +507,18 @@ namespace zeus
                     }
                 }
 
-                // Close resize API.
+                // Close resize API and free its work memory.
                 if (hResize != IntPtr.Zero) NativeMethods.APPIPLIB.RESIZEAPI_DisposeInstance(hResize);
+                if (unmanagedPointer != IntPtr.Zero) Marshal.FreeHGlobal(unmanagedPointer);
 
                 Log.Write("AlmedexRawResized_IAPPIPRESIZE End");
                 return dstImage;
             }
             catch (Exception e)
             {
-                // Close resize API.
+                // Close resize API and free its work memory.
                 if (hResize != IntPtr.Zero) NativeMethods.APPIPLIB.RESIZEAPI_DisposeInstance(hResize);
+                if (unmanagedPointer != IntPtr.Zero) Marshal.FreeHGlobal(unmanagedPointer);
 
                 Log.Write("AlmedexRawResized_IAPPIPRESIZE End");
                 MessageBox.Show(null, e.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -538,12 +542,13 @@ namespace zeus
             Bitmap bitmap = null;
             BitmapData bitmapData = null;
             IntPtr scan0 = IntPtr.Zero;
+            IntPtr unmanagedPointer = IntPtr.Zero;
             try
             {
-                // Both the width and the height are scaled by HorizontalResolution. For example, a
-                // 1700x2200 image at 200 dpi with nDstRes 100 gives 850x1100.
+                // The width is scaled by HorizontalResolution and the height by VerticalResolution.
+                // For example, a 1700x2200 image at 200 dpi with nDstRes 100 gives 850x1100.
                 uint nDstWidth = (uint)(srcImage.Width * ((float)nDstRes / (float)srcImage.HorizontalResolution));        // Width of Dst image.
-                uint nDstHeight = (uint)(srcImage.Height * ((float)nDstRes / (float)srcImage.HorizontalResolution));      // Height of Dst image.
+                uint nDstHeight = (uint)(srcImage.Height * ((float)nDstRes / (float)srcImage.VerticalResolution));      // Height of Dst image.
 
                 if (srcImage.PixelFormat != PixelFormat.Format32bppArgb && srcImage.PixelFormat != PixelFormat.Format24bppRgb && srcImage.PixelFormat != PixelFormat.Format8bppIndexed)
                 {
@@ -607,7 +612,7 @@ namespace zeus
                     return;
                 }
 
-                IntPtr unmanagedPointer = Marshal.AllocHGlobal((int)nResizeNego);
+                unmanagedPointer = Marshal.AllocHGlobal((int)nResizeNego);
                 if (unmanagedPointer == IntPtr.Zero)
                 {
                     Log.Write("AlmedexResizedClipImage : Marshal.AllocHGlobal((int)nResizeNego) fail");
@@ -650,7 +655,8 @@ namespace zeus
                 // it into rows for the 8bpp result.
                 dstImage = new Bitmap((int)nDstWidth, (int)dwGetHeight, srcImage.PixelFormat);
                 dstImage.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
-                gp = System.Drawing.Graphics.FromImage(dstImage);
+                // Graphics cannot be made for an indexed bitmap, so an 8bpp source gets none.
+                gp = srcImage.PixelFormat == PixelFormat.Format8bppIndexed ? null : System.Drawing.Graphics.FromImage(dstImage);
                 bmpbuf = new byte[bitmapData.Stride * dwGetHeight];
 
                 Log.Write("AlmedexResizedClipImage : MemExRun circle start");
@@ -678,9 +684,9 @@ namespace zeus
                         dstImage = null;
                         dstImage = new Bitmap((int)nDstWidth, (int)dwGetHeight, srcImage.PixelFormat);
                         dstImage.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
-                        gp.Dispose();
+                        gp?.Dispose();
                         gp = null;
-                        gp = System.Drawing.Graphics.FromImage(dstImage);
+                        gp = srcImage.PixelFormat == PixelFormat.Format8bppIndexed ? null : System.Drawing.Graphics.FromImage(dstImage);
                     }
 
                     // Copy to dstImage from buf.
@@ -700,7 +706,9 @@ namespace zeus
                 while (dwScanOffset < nDstHeight);
                 Log.Write("AlmedexResizedClipImage : MemExRun circle End");
 
-                // The file is written while bitmap is still locked.
+                // GDI+ saves no locked bitmap, so it is unlocked first.
+                bitmap.UnlockBits(bitmapData);
+                bitmapData = null;
                 bitmap.Save(strClippedImgfilename, ImageFormat.Bmp);
 
                 // Call APPIPRESIZE_MemExFinish() to close API instance.
@@ -728,6 +736,10 @@ namespace zeus
                     NativeMethods.APPIPLIB.RESIZEAPI_DisposeInstance(hResize);
                     Log.Write("AlmedexResizedClipImage : RESIZEAPI_DisposeInstance End");
                 }
+                if (unmanagedPointer != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(unmanagedPointer);
+                }
 
                 // Release memory.
                 if (sbitmapData != null)
@@ -748,9 +760,12 @@ namespace zeus
 
                 if (bitmap != null)
                 {
-                    // bitmap is unlocked and disposed here whatever the outcome, because it is
-                    // created before the loop and locked right away.
-                    bitmap.UnlockBits(bitmapData);
+                    // bitmap is unlocked, unless the save did so, and disposed here whatever the
+                    // outcome, because it is created before the loop and locked right away.
+                    if (bitmapData != null)
+                    {
+                        bitmap.UnlockBits(bitmapData);
+                    }
                     bitmap.Dispose();
                     bitmap = null;
                 }
@@ -767,9 +782,9 @@ namespace zeus
         {
             try
             {
-                // A backslash is added only if the name does not already end with one.
-                // GetDirectoryName has no trailing separator in the usual case.
-                filename = Path.GetDirectoryName(filename) + (filename.LastIndexOf("\\") == filename.Length - 1 ? "" : "\\") + Path.GetFileNameWithoutExtension(filename) + ".raw";
+                // A backslash is added only if there is a folder and the name does not already end
+                // with one. GetDirectoryName has no trailing separator in the usual case.
+                filename = Path.GetDirectoryName(filename) + (Path.GetDirectoryName(filename) == "" || filename.LastIndexOf("\\") == filename.Length - 1 ? "" : "\\") + Path.GetFileNameWithoutExtension(filename) + ".raw";
                 return filename;
             }
             catch (Exception e)

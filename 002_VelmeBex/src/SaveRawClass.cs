@@ -215,9 +215,8 @@ namespace VelmeBex{
         /// 初始化Raw參數的設定及檔案  
         /// </summary>  
         public void InitRaw(String productName, String path,SD_AlmedexRawImgHeader imageinfo,short mode) {  
-            // Creates the file and writes the header. Exceptions are only printed, so a failed
-            // call may leave FileRaw null or a header with no scale block, and the caller gets no
-            // error.
+            // Creates the file and writes the header. Exceptions are printed and passed on to the
+            // caller.
             try {  
                 //在InitRaw()中填寫imageinfo  
                 String strIniPath=string.Empty;  
@@ -266,6 +265,9 @@ namespace VelmeBex{
                     SelectSaveScale = (uint)GetPrivateProfileInt("SaveData", "SelectSaveScale", 3, strIniPath);  
                     if (SelectSaveScale > 4)  
                         SelectSaveScale = 4;//設定超過用 4  
+                    // Tiles hold one byte per gray sample, so 16-bit images get no scales.
+                    if (RawImgHeader.wDepth == 16)
+                        SelectSaveScale = 0;
                     // In this branch the header is written unchanged, so 16-bit data stays 16-bit.
                     byte[] bData = StructToArray(RawImgHeader);  
                     FileRaw.Seek(0, SeekOrigin.Begin);  
@@ -306,6 +308,7 @@ namespace VelmeBex{
             }  
             catch (Exception ex) {  
                 Console.WriteLine(ex.Message);  
+                throw;
             }  
         }  
         /// <summary>  
@@ -531,8 +534,10 @@ namespace VelmeBex{
         public void WriteRawImage(byte[] rawBuff) {
             // Called once per transfer buffer of whole rows. Appends the rows to the image, then,
             // for the listed products, cuts every tile the rows received so far allow. Exceptions,
-            // including DivideByZeroException when dwRowBytes is 0, are only printed.
+            // including DivideByZeroException when dwRowBytes is 0, are printed and passed on to
+            // the caller.
             try {
+                long mainPos = CurrentMainPos;
                 //此處要加lock是因為有時候因為離開時，執行EndRaw()但還是有再傳圖卻又沒有Lock的情況發生  
                 lock (LockRaw) {  
                     if (IsConvert16bitsTo8bits)  
@@ -540,9 +545,11 @@ namespace VelmeBex{
                     else  
                         WriteMainImage(rawBuff);  
                 }  
-                // Partial rows are not counted. Completion checks compare this total with dwHeight
-                // for equality, so the transfers must add up to exactly dwHeight rows.
-                ActualXferLines += Convert.ToUInt32(rawBuff.Length) / RawImgHeader.dwRowBytes;  
+                // The rows the image grew by, so padded rows are counted once each. Partial rows
+                // are not counted. Completion checks compare this total with dwHeight for
+                // equality, so the transfers must add up to exactly dwHeight rows.
+                uint lines = Convert.ToUInt32((CurrentMainPos - mainPos) / RawImgHeader.dwRowBytes);
+                ActualXferLines += lines;  
                 if (ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
                     || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_CUBI  
                     || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_DTG  
@@ -551,10 +558,10 @@ namespace VelmeBex{
                     || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE) {  
                     // All four scale counters grow together, and each scale drains its own counter
                     // by its band height.
-                    Scale100Lines += Convert.ToUInt32(rawBuff.Length) / RawImgHeader.dwRowBytes;  
-                    Scale50Lines += Convert.ToUInt32(rawBuff.Length) / RawImgHeader.dwRowBytes;  
-                    Scale25Lines += Convert.ToUInt32(rawBuff.Length) / RawImgHeader.dwRowBytes;  
-                    Scale12_5Lines += Convert.ToUInt32(rawBuff.Length) / RawImgHeader.dwRowBytes;  
+                    Scale100Lines += lines;  
+                    Scale50Lines += lines;  
+                    Scale25Lines += lines;  
+                    Scale12_5Lines += lines;  
                     lock (LockRaw) {  
                         // WriteSliceImage runs wholly under LockRaw. The Scale50, Scale25 and
                         // Scale12_5 FromRaw methods rely on this, because their Seek and Read
@@ -566,6 +573,7 @@ namespace VelmeBex{
             }  
             catch (Exception ex) {  
                 Console.WriteLine(ex.Message);  
+                throw;
             }  
         }  
         /// <summary>  
@@ -583,7 +591,8 @@ namespace VelmeBex{
                 }  
                 // A length that is not a multiple of dwRowBytes is read as rows padded to a 4-byte
                 // boundary: row i starts at i × nextBuffBegin, and only its first dwRowBytes bytes
-                // are kept. Example: 16-bit gray at width 1001 steps by (2002 + 3) / 4 × 4 = 2004.
+                // are kept. Example: 16-bit gray at width 1001 steps by (2002 + 3) / 4 × 4 = 2004,
+                // so the buffer holds its length / 2004 rows.
                 if (rawBuff.Length % RawImgHeader.dwRowBytes != 0) {  
                     length = rawBuff.Length - rawBuff.Length % Convert.ToInt32(RawImgHeader.dwRowBytes);  
                     byte[] lastBuff = new byte[RawImgHeader.dwRowBytes];  
@@ -597,7 +606,7 @@ namespace VelmeBex{
                     else {  
                         nextBuffBegin = (RawImgHeader.dwWidth + 3) / 4 * 4;  
                     }  
-                    uint bfCount = Convert.ToUInt32(rawBuff.Length) / RawImgHeader.dwRowBytes;  
+                    uint bfCount = Convert.ToUInt32(rawBuff.Length) / nextBuffBegin;  
                     for (int i = 0; i < bfCount; ++i) {  
                         Buffer.BlockCopy(rawBuff, Convert.ToInt32(i * nextBuffBegin), lastBuff, 0, lastBuff.Length);  
                         lock (LockRaw) {  
@@ -631,7 +640,7 @@ namespace VelmeBex{
                     // The step between 8-bit rows is half the padded 16-bit row. Width 1001 gives
                     // 2004 / 2 = 1002 bytes, of which dwRowBytes = 1001 are written.
                     uint nextBuffBegin = (RawImgHeader.dwWidth * 2 + 3) / 4 * 4 / 2;
-                    uint bfCount = Convert.ToUInt32(bbuff.Length) / RawImgHeader.dwRowBytes;
+                    uint bfCount = Convert.ToUInt32(bbuff.Length) / nextBuffBegin;
                     byte[] lastBuff = new byte[RawImgHeader.dwRowBytes];
                     for (int i = 0; i < bfCount; ++i) {
                         Buffer.BlockCopy(bbuff, Convert.ToInt32(i * nextBuffBegin), lastBuff, 0, lastBuff.Length);
@@ -663,7 +672,7 @@ namespace VelmeBex{
             Buffer.BlockCopy(rawBuff, 0, ushortBuff, 0, rawBuff.Length);
             byte[] convertbuff = new byte[rawBuff.Length / 2];
             convertbuff =
-                (from i in ushortBuff.AsParallel()
+                (from i in ushortBuff.AsParallel().AsOrdered()
                  select (Byte)(i >> 8)).ToArray<Byte>();
             return convertbuff;
 
@@ -741,8 +750,11 @@ namespace VelmeBex{
             }
             else {
                 // Two 100% tile rows, covering 2600 source rows, make one row of 50% tiles.
-                if (Scale50Lines >= (SliceImageHeight * 2)) {
+                while (Scale50Lines >= (SliceImageHeight * 2)) {
                     for (int height = CatchScaleOffset100Height, width; height < CatchScaleOffset100Height + 2; height++) {
+                        // A row kept before an earlier return is not added twice, so entry k stays tile row k.
+                        if (height < ScaleOffset100List.Count)
+                            continue;
                         ArrayList _alScale100_offset = new ArrayList();
                         for (width = 0; width < Scale100ImageInfo.wSliceImageRowCounts; width++) {
                             if (Offset100Pos[width + height * Scale100ImageInfo.wSliceImageRowCounts] == 0) {//若讀到未存Offset則中斷  
@@ -816,8 +828,11 @@ namespace VelmeBex{
                 }
             }
             else {
-                if (Scale25Lines >= (SliceImageHeight * 4)) {
+                while (Scale25Lines >= (SliceImageHeight * 4)) {
                     for (int height = CatchScaleOffset50Height, width; height < CatchScaleOffset50Height + 2; height++) {
+                        // A row kept before an earlier return is not added twice, so entry k stays tile row k.
+                        if (height < ScaleOffset50List.Count)
+                            continue;
                         ArrayList _alScale50_offset = new ArrayList();
                         for (width = 0; width < Scale50ImageInfo.wSliceImageRowCounts; width++) {
                             if (Offset50Pos[width + height * Scale50ImageInfo.wSliceImageRowCounts] == 0) {//若讀到未存Offset則中斷  
@@ -889,8 +904,11 @@ namespace VelmeBex{
                 }
             }
             else {
-                if (Scale12_5Lines >= (SliceImageHeight * 8)) {
+                while (Scale12_5Lines >= (SliceImageHeight * 8)) {
                     for (int height = CatchScaleOffset25Height, width; height < CatchScaleOffset25Height + 2; height++) {
+                        // A row kept before an earlier return is not added twice, so entry k stays tile row k.
+                        if (height < ScaleOffset25List.Count)
+                            continue;
                         ArrayList _alScale25_offset = new ArrayList();
                         for (width = 0; width < Scale25ImageInfo.wSliceImageRowCounts; width++) {
                             if (Offset25Pos[width + height * Scale25ImageInfo.wSliceImageRowCounts] == 0) {//若讀到未存Offset則中斷  
@@ -945,9 +963,9 @@ namespace VelmeBex{
                 }
             }
             else {
-                // At most one band of 1300 source rows is cut per call. Extra rows stay counted in
-                // Scale100Lines for the next call.
-                if (Scale100Lines >= SliceImageHeight) {
+                // Every whole band of 1300 source rows received so far is cut, one after another.
+                // The rest stay counted in Scale100Lines for the next call.
+                while (Scale100Lines >= SliceImageHeight) {
                     int saveLen = 0;
                     int saveWidthLen = 0;
                     #region Scale and Merge  
@@ -1072,7 +1090,7 @@ namespace VelmeBex{
                 }
             }
             else {
-                if (Scale50Lines >= SliceImageHeight * 2) {
+                while (Scale50Lines >= SliceImageHeight * 2) {
                     int saveLen = 0;
                     int saveWidthLen = 0;
                     #region Scale and Merge  
@@ -1180,7 +1198,7 @@ namespace VelmeBex{
                 }
             }
             else {
-                if (Scale25Lines >= SliceImageHeight * 4) {
+                while (Scale25Lines >= SliceImageHeight * 4) {
                     int saveLen = 0;
                     int saveWidthLen = 0;
                     #region Scale and Merge  
@@ -1287,7 +1305,7 @@ namespace VelmeBex{
                 }
             }
             else {
-                if (Scale12_5Lines >= SliceImageHeight * 8) {
+                while (Scale12_5Lines >= SliceImageHeight * 8) {
                     int saveLen = 0;
                     int saveWidthLen = 0;
                     #region Scale and Merge  
@@ -1534,9 +1552,9 @@ namespace VelmeBex{
         /// <param name="scaleFactor"></param>  
         /// <returns></returns>  
         private static Image Resize(Image srcImage, double scaleFactor) {
-            // Sizes truncate: 1300 x 0.5 = 650, and 401 x 0.5 = 200.
-            int tw = (Int32)(srcImage.Width * scaleFactor);
-            int th = (Int32)(srcImage.Height * scaleFactor);
+            // Sizes truncate: 1300 x 0.5 = 650, and 401 x 0.5 = 200, but never below one pixel.
+            int tw = Math.Max(1, (Int32)(srcImage.Width * scaleFactor));
+            int th = Math.Max(1, (Int32)(srcImage.Height * scaleFactor));
             // A Bitmap made from a size alone is 32bpp ARGB, so every halved or merged tile is
             // saved in that format rather than the source's 8-bit or 24-bit one.
             Bitmap output = new Bitmap(tw, th);
@@ -1679,8 +1697,8 @@ namespace VelmeBex{
             // indexed or 24-bit bitmap is saved as it is.
             if (scalePercent != 1) {
                 //縮小後再存  
-                int width = (int)(bm.Width * x_ratio);
-                int height = (int)(bm.Height * x_ratio);
+                int width = Math.Max(1, (int)(bm.Width * x_ratio));
+                int height = Math.Max(1, (int)(bm.Height * x_ratio));
                 using (Bitmap output = new Bitmap(width, height)) {
                     using (Graphics g = Graphics.FromImage(output)) {
                         g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
@@ -1791,31 +1809,35 @@ namespace VelmeBex{
             // row, writes the offset table and closes the stream. Example: 3000-byte rows and 5
             // check rows copy 15,000 bytes. Errors are only printed.
             try {
-                if (FileRaw != null) {
-                    long pos = FileRaw.Position;
-                    Int32 len = Convert.ToInt32(RawImgHeader.dwRowBytes) * Convert.ToInt32(RawImgHeader.wCheckHeight);
-                    byte[] checkHeader = new byte[len];
-                    FileRaw.Seek(RawImgHeader.dwHeaderSize, SeekOrigin.Begin);
-                    FileRaw.Read(checkHeader, 0, checkHeader.Length);
-                    // Check rows go at dwHeaderSize + dwRowBytes × dwHeight, which ends exactly
-                    // where WriteScaleInfo placed the scale block.
-                    FileRaw.Seek(RawImgHeader.dwHeaderSize + RawImgHeader.dwRowBytes * RawImgHeader.dwHeight, SeekOrigin.Begin);
-                    FileRaw.Write(checkHeader, 0, len);
-                    pos = FileRaw.Position;
-                    //存整個Array on Raw  
-                    if (ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
-                        || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_CUBI  
-                        || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_DTG  
-                        || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_HR
-                    || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
-                    || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE){  
-                        WriteAllSlicePos();  
+                // WriteRawImage shares the file position, so the end waits for a transfer that is
+                // still writing.
+                lock (LockRaw) {
+                    if (FileRaw != null) {
+                        long pos = FileRaw.Position;
+                        Int32 len = Convert.ToInt32(RawImgHeader.dwRowBytes) * Convert.ToInt32(RawImgHeader.wCheckHeight);
+                        byte[] checkHeader = new byte[len];
+                        FileRaw.Seek(RawImgHeader.dwHeaderSize, SeekOrigin.Begin);
+                        FileRaw.Read(checkHeader, 0, checkHeader.Length);
+                        // Check rows go at dwHeaderSize + dwRowBytes × dwHeight, which ends exactly
+                        // where WriteScaleInfo placed the scale block.
+                        FileRaw.Seek(RawImgHeader.dwHeaderSize + RawImgHeader.dwRowBytes * RawImgHeader.dwHeight, SeekOrigin.Begin);
+                        FileRaw.Write(checkHeader, 0, len);
+                        pos = FileRaw.Position;
+                        //存整個Array on Raw  
+                        if (ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
+                            || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_CUBI  
+                            || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_DTG  
+                            || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_HR
+                        || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
+                        || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE){  
+                            WriteAllSlicePos();  
+                        }  
+                        FileRaw.Close();  
+                        // With FileRaw null, a second EndRaw call and a later Dispose both leave the
+                        // file alone.
+                        FileRaw = null;  
                     }  
-                    FileRaw.Close();  
-                    // With FileRaw null, a second EndRaw call and a later Dispose both leave the
-                    // file alone.
-                    FileRaw = null;  
-                }  
+                }
             }  
             catch (Exception ex) {  
                 Console.WriteLine(ex.Message);  

@@ -170,7 +170,15 @@ namespace NTwain
                 if (!ready.CancelAll)
                 {
                     session.ChangeState(7);
-                    WriteRaw(picture, target.FileName);
+                    try
+                    {
+                        WriteRaw(picture, target.FileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A file that could not be written is a failed transfer.
+                        session.Raise(() => session.OnTransferError(new TransferErrorEventArgs { Exception = ex }));
+                    }
                 }
             }
             Disable();
