@@ -48,44 +48,30 @@ namespace MiFP.Tests
         [Fact]
         public void ListedProductAddsScaleTilesAfterCheckRows()
         {
-            var header = RawFile.Header(64, 48, false, 300);
-            byte[] rows = Pattern(64 * 48);
-            string path = Path.Combine(dir, "tiles.raw");
-
-            RawFile.Write("Torviza ScanWizard-One (AP)", path, header, rows, 16);
-
-            byte[] file = File.ReadAllBytes(path);
-            int scaleBlock = 608 + rows.Length + 64 * 5;
-            Assert.True(file.Length > scaleBlock);
-            // Without an SWOne.ini beside the program the default of three scales is kept.
-            Assert.Equal(3, BitConverter.ToUInt16(file, scaleBlock));
-            Assert.Equal(0x0Eu, BitConverter.ToUInt32(file, scaleBlock + 2));
-            Assert.Equal(rows, file.Skip(608).Take(rows.Length).ToArray());
-        }
-
-        [Fact]
-        public void AWholeImageInOneTransferGetsATileInEverySlot()
-        {
             var header = RawFile.Header(100, 6000, false, 500);
             byte[] rows = Pattern(100 * 6000);
-            string path = Path.Combine(dir, "one.raw");
+            string path = Path.Combine(dir, "tiles.raw");
 
+            // The whole image in one transfer.
             RawFile.Write("Torviza ScanWizard-One (AP)", path, header, rows, 6000);
 
             byte[] file = File.ReadAllBytes(path);
-            int block = 608 + rows.Length + 100 * 5;
-            int scales = BitConverter.ToUInt16(file, block);
+            Assert.Equal(rows, file.Skip(608).Take(rows.Length).ToArray());
+            int scaleBlock = 608 + rows.Length + 100 * 5;
+            // Without an SWOne.ini beside the program the default of three scales is kept.
+            Assert.Equal(3, BitConverter.ToUInt16(file, scaleBlock));
+            Assert.Equal(0x0Eu, BitConverter.ToUInt32(file, scaleBlock + 2));
             int slots = 0;
-            for (int k = 0; k < scales; k++)
+            for (int k = 0; k < 3; k++)
             {
-                int record = block + 6 + 296 * k;
+                int record = scaleBlock + 6 + 296 * k;
                 slots += BitConverter.ToUInt16(file, record + 36) * BitConverter.ToUInt16(file, record + 38);
             }
-            // 50%: 3 bands of 2600 source rows, 25%: 2 of 5200, 12.5%: 1.
+            // 50%: 3 bands of 2600 source rows, 25%: 2 of 5200, 12.5%: 1; each slot holds a TIFF.
             Assert.Equal(6, slots);
             for (int k = 0; k < slots; k++)
             {
-                uint offset = BitConverter.ToUInt32(file, block + 6 + 296 * scales + 4 * k);
+                uint offset = BitConverter.ToUInt32(file, scaleBlock + 6 + 296 * 3 + 4 * k);
                 Assert.NotEqual(0u, offset);
                 Assert.Equal(new byte[] { (byte)'I', (byte)'I', 42, 0 }, file.Skip((int)offset + 4).Take(4).ToArray());
             }
