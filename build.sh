@@ -3,8 +3,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 make -C stubs/native
-dotnet build 002_VelmeBex/example/VelmeBexExample.csproj
-dotnet build 001_zeus/zeus.csproj
+dotnet build VelmeBex/example/VelmeBexExample.csproj
+dotnet build zeus/zeus.csproj
 # Mono finds the C stand-ins through the dllmaps; the test host also needs them on the library path.
 export MONO_IOMAP=all
 export LD_LIBRARY_PATH="$PWD/stubs/native/build${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
