@@ -19,7 +19,7 @@ namespace VelmeBex{
         /// </summary>  
         public enum ProductName {  
             /// <summary>
-            /// The values 0 to 5 are the ProduceNameIndex values InitRaw assigns, and every product
+            /// The values 0 to 5 are the ProductNameIndex values InitRaw assigns, and every product
             /// listed here gets the scale pyramid.
             /// </summary>
             ALMEDEX_PRODUCT_SW_CUBI = 0,/* ScanWizard Cubi */  
@@ -156,7 +156,7 @@ namespace VelmeBex{
         /// Stays -1 until InitRaw matches a product name, and -1 skips the scale pyramid
         /// everywhere.
         /// </summary>
-        int ProduceNameIndex = -1;//掃描模式索引值  
+        int ProductNameIndex = -1;//掃描模式索引值  
         /// <summary>
         /// Ranges 0 to 4 after InitRaw and gives how many of the four scales are kept, smallest
         /// first.
@@ -221,31 +221,31 @@ namespace VelmeBex{
                 //在InitRaw()中填寫imageinfo  
                 String strIniPath=string.Empty;  
                 // string.Compare here is case- and culture-sensitive. A name that matches none of
-                // these leaves ProduceNameIndex at -1, so no ini file is read and no scales are
+                // these leaves ProductNameIndex at -1, so no ini file is read and no scales are
                 // written.
                 if (string.Compare(productName, "Torviza ScanWizard Cubi (AP)") == 0) {  
-                    ProduceNameIndex = 0;  
+                    ProductNameIndex = 0;  
                     strIniPath = System.IO.Path.Combine(Application.StartupPath, "SWCubi.ini");  
                 }  
                 else if (string.Compare(productName, "Torviza ScanWizard DTG (AP)") == 0) {  
-                    ProduceNameIndex = 1;  
+                    ProductNameIndex = 1;  
                     strIniPath = System.IO.Path.Combine(Application.StartupPath, "SWDTG.ini");  
                 }  
                 else if (string.Compare(productName, "Torviza ScanWizard-Botany (AP)") == 0) {  
-                    ProduceNameIndex = 2;  
+                    ProductNameIndex = 2;  
                     strIniPath = System.IO.Path.Combine(Application.StartupPath, "SWBotany.ini");  
                 }  
                 else if (string.Compare(productName, "Torviza ScanWizard-HR (AP)") == 0) {  
-                    ProduceNameIndex = 3;  
+                    ProductNameIndex = 3;  
                     strIniPath = System.IO.Path.Combine(Application.StartupPath, "SWHR.ini");  
                 }  
                 else if (string.Compare(productName, "Torviza 2.5D Modeling Wizard") == 0) {  
-                    ProduceNameIndex = 4;  
+                    ProductNameIndex = 4;  
                     strIniPath = System.IO.Path.Combine(Application.StartupPath, "SWModelWizard.ini");  
                 }  
                 else if (string.Compare(productName, "Torviza ScanWizard-One (AP)") == 0)
                 {
-                    ProduceNameIndex = 5;
+                    ProductNameIndex = 5;
                     strIniPath = System.IO.Path.Combine(Application.StartupPath, "SWOne.ini");
                 }  
                 // Any existing .raw file of the same name is deleted here, before anything else is
@@ -254,12 +254,12 @@ namespace VelmeBex{
                 // The header is stored exactly as given. The caller fills every field, including
                 // dwHeaderSize, which later reads use as the start of the image rows.
                 RawImgHeader = imageinfo;  
-                if (ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
-                || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_CUBI  
-                || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_DTG  
-                || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_HR  
-                || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
-                || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE) {  
+                if (ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
+                || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_CUBI  
+                || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_DTG  
+                || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_HR  
+                || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
+                || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE) {  
                     // Reads [SaveData] SelectSaveScale, defaulting to 3 when the key or file is
                     // missing. A negative value becomes a large uint and is clamped to 4 below.
                     SelectSaveScale = (uint)GetPrivateProfileInt("SaveData", "SelectSaveScale", 3, strIniPath);  
@@ -550,12 +550,12 @@ namespace VelmeBex{
                 // equality, so the transfers must add up to exactly dwHeight rows.
                 uint lines = Convert.ToUInt32((CurrentMainPos - mainPos) / RawImgHeader.dwRowBytes);
                 ActualXferLines += lines;  
-                if (ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
-                    || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_CUBI  
-                    || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_DTG  
-                    || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_HR  
-                    || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
-                    || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE) {  
+                if (ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
+                    || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_CUBI  
+                    || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_DTG  
+                    || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_HR  
+                    || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
+                    || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE) {  
                     // All four scale counters grow together, and each scale drains its own counter
                     // by its band height.
                     Scale100Lines += lines;  
@@ -1673,7 +1673,7 @@ namespace VelmeBex{
             }
             else {
                 //灰階Pallete  
-                bm.Palette = SetGrayPallete(bm.Palette);
+                bm.Palette = SetGrayPalette(bm.Palette);
                 int bfCount = 0;
                 // Bytes past Width in rowBuff are never written and stay zero, so each row's
                 // Stride padding is zero.
@@ -1721,7 +1721,7 @@ namespace VelmeBex{
         /// </summary>  
         /// <param name="plt"></param>  
         /// <returns></returns>  
-        private static ColorPalette SetGrayPallete(ColorPalette plt) {
+        private static ColorPalette SetGrayPalette(ColorPalette plt) {
             //用來設定灰階的Pallete  
             for (int i = plt.Entries.Length - 1; i >= 0; i--) {
                 // Maps index i to gray level i so 8-bit samples show as intensities. The Palette
@@ -1824,12 +1824,12 @@ namespace VelmeBex{
                         FileRaw.Write(checkHeader, 0, len);
                         pos = FileRaw.Position;
                         //存整個Array on Raw  
-                        if (ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
-                            || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_CUBI  
-                            || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_DTG  
-                            || ProduceNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_HR
-                        || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
-                        || ProduceNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE){  
+                        if (ProductNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_BOTANY  
+                            || ProductNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_CUBI  
+                            || ProductNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_DTG  
+                            || ProductNameIndex == (int)ProductName.ALMEDEX_PRODUCT_SW_HR
+                        || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_25D_MW
+                        || ProductNameIndex == (int)SaveRawClass.ProductName.ALMEDEX_PRODUCT_SW_ONE){  
                             WriteAllSlicePos();  
                         }  
                         FileRaw.Close();  
@@ -1904,7 +1904,7 @@ namespace VelmeBex{
             }
             else {
                 //set pallette gray  
-                bm.Palette = SetGrayPallete(bm.Palette);
+                bm.Palette = SetGrayPalette(bm.Palette);
                 int bfCount = 0;
                 byte[] lastBuff = new byte[bmData.Stride];
                 for (int i = 0; i < bmData.Height; ++i) {

@@ -186,7 +186,7 @@ namespace zeus
         /// <summary>
         /// The palette with entry n set to grey level n, for 8bpp indexed bitmaps.
         /// </summary>
-        public static ColorPalette SetGrayPallete(ColorPalette palette)
+        public static ColorPalette SetGrayPalette(ColorPalette palette)
         {
             for (int i = 0; i < palette.Entries.Length; i++)
             {

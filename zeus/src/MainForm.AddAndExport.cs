@@ -240,11 +240,11 @@ namespace zeus {
             thumbnailView.Groups.Clear();
 
             Hashtable groups = groupTables[(int)column];
-            ListViewGroup[] groupsArry = new ListViewGroup[groups.Count];
-            groups.Values.CopyTo(groupsArry, 0);
+            ListViewGroup[] groupsArray = new ListViewGroup[groups.Count];
+            groups.Values.CopyTo(groupsArray, 0);
             // Groups are always ordered descending, whatever the item sort order is.
-            Array.Sort(groupsArry, new ListViewGroupSorter(SortOrder.Descending));
-            thumbnailView.Groups.AddRange(groupsArry);
+            Array.Sort(groupsArray, new ListViewGroupSorter(SortOrder.Descending));
+            thumbnailView.Groups.AddRange(groupsArray);
 
             foreach (ListViewItem item in thumbnailView.Items) {
                 string groupName = item.SubItems[(int)column].Text;

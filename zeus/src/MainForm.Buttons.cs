@@ -334,15 +334,15 @@ namespace zeus
                     // Marshal.SizeOf(int) is 4, the size of the length prefix that
                     // WriteDatForScannedImage writes.
                     byte[] headByte = new byte[iHeadSize];
-                    IntPtr mystPtr = System.IntPtr.Zero;
-                    mystPtr = Marshal.AllocHGlobal((int)iHeadSize);
+                    IntPtr headPtr = System.IntPtr.Zero;
+                    headPtr = Marshal.AllocHGlobal((int)iHeadSize);
 
                     fileStream.Seek(0, SeekOrigin.Begin);
                     fileStream.Read(headByte, 0, headByte.Length);
-                    Marshal.Copy(headByte, 0, mystPtr, (int)iHeadSize);
-                    int structBytesNum = (int)Marshal.PtrToStructure(mystPtr, typeof(int));
-                    Marshal.FreeHGlobal(mystPtr);
-                    mystPtr = System.IntPtr.Zero;
+                    Marshal.Copy(headByte, 0, headPtr, (int)iHeadSize);
+                    int structBytesNum = (int)Marshal.PtrToStructure(headPtr, typeof(int));
+                    Marshal.FreeHGlobal(headPtr);
+                    headPtr = System.IntPtr.Zero;
 
                     // A negative length, or one larger than the bytes left after the header, is
                     // refused before the buffer is allocated.

@@ -37,11 +37,11 @@ namespace zeus
             string ip_filter_custom_weight_22, string ip_filter_custom_weight_23, string ip_filter_custom_weight_24, string ip_filter_custom_weight_30,
             string ip_filter_custom_weight_31, string ip_filter_custom_weight_32, string ip_filter_custom_weight_33, string ip_filter_custom_weight_34, 
             string ip_filter_custom_weight_40, string ip_filter_custom_weight_41, string ip_filter_custom_weight_42, string ip_filter_custom_weight_43, 
-            string ip_filter_custom_weight_44, string ip_filter_custom_intput, string ip_filter_custom_scale, string ip_filter_custom_offset,
-            string ip_filter_usm_mask, string ip_filter_usm_strnegth, string ip_filter_usm_dark, string ip_filter_usm_threshold, 
-            string ip_filter_usm_light, string ip_filter_gb_mask, string ip_filter_gb_strnegth,  string ip_filter_gb_threshold,
+            string ip_filter_custom_weight_44, string ip_filter_custom_input, string ip_filter_custom_scale, string ip_filter_custom_offset,
+            string ip_filter_usm_mask, string ip_filter_usm_strength, string ip_filter_usm_dark, string ip_filter_usm_threshold, 
+            string ip_filter_usm_light, string ip_filter_gb_mask, string ip_filter_gb_strength,  string ip_filter_gb_threshold,
             string scale_value,
-            string ip_bgRem_enable, string ip_bgRem_calrity, string ip_bgRem_strength, string ip_bgRem_ration,
+            string ip_bgRem_enable, string ip_bgRem_clarity, string ip_bgRem_strength, string ip_bgRem_ratio,
             string ip_bgRem_color_0, string ip_bgRem_color_1, string ip_bgRem_color_2, string ip_bgRem_color_3,
             string cropFingerRect_x, string cropFingerRect_y, string cropFingerRect_w, string cropFingerRect_h, string cropFingerRect_Angle,
             string cropPalmRect_x, string cropPalmRect_y, string cropPalmRect_w, string cropPalmRect_h, string cropPalmRect_Angle,
@@ -111,28 +111,28 @@ namespace zeus
                 newListViewItem.SubItems.Insert(45, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_custom_weight_44 != null ? ip_filter_custom_weight_44 : Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_44.ToString()));
                 // Input, scale and offset of the custom filter come right after the kernel, at 46
                 // to 48.
-                newListViewItem.SubItems.Insert(46, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_custom_intput != null    ? ip_filter_custom_intput : Properties.Settings.Default.IP_CLOTH_Filter_Custom_Input.ToString()));
+                newListViewItem.SubItems.Insert(46, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_custom_input != null    ? ip_filter_custom_input : Properties.Settings.Default.IP_CLOTH_Filter_Custom_Input.ToString()));
                 newListViewItem.SubItems.Insert(47, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_custom_scale != null    ? ip_filter_custom_scale : Properties.Settings.Default.IP_CLOTH_Filter_Custom_Scale.ToString()));
                 newListViewItem.SubItems.Insert(48, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_custom_offset != null   ? ip_filter_custom_offset : Properties.Settings.Default.IP_CLOTH_Filter_Custom_Offset.ToString()));
 
                 // Unsharp-mask settings sit at 49 to 53, and the gb settings at 54 to 56.
                 newListViewItem.SubItems.Insert(49, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_usm_mask != null        ? ip_filter_usm_mask : Properties.Settings.Default.IP_CLOTH_Filter_USM_MASK.ToString()));
-                newListViewItem.SubItems.Insert(50, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_usm_strnegth != null      ? ip_filter_usm_strnegth : Properties.Settings.Default.IP_CLOTH_Filter_USM_STRENGTH.ToString()));
+                newListViewItem.SubItems.Insert(50, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_usm_strength != null      ? ip_filter_usm_strength : Properties.Settings.Default.IP_CLOTH_Filter_USM_STRENGTH.ToString()));
                 newListViewItem.SubItems.Insert(51, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_usm_dark != null          ? ip_filter_usm_dark : Properties.Settings.Default.IP_CLOTH_Filter_USM_DARK.ToString()));
                 newListViewItem.SubItems.Insert(52, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_usm_threshold != null    ? ip_filter_usm_threshold : Properties.Settings.Default.IP_CLOTH_Filter_USM_THRESHOLD.ToString()));
                 newListViewItem.SubItems.Insert(53, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_usm_light != null        ? ip_filter_usm_light : Properties.Settings.Default.IP_CLOTH_Filter_USM_LIGHT.ToString()));
 
                 newListViewItem.SubItems.Insert(54, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_gb_mask != null          ? ip_filter_gb_mask : Properties.Settings.Default.IP_CLOTH_Filter_GB_MASK.ToString()));
-                newListViewItem.SubItems.Insert(55, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_gb_strnegth != null      ? ip_filter_gb_strnegth : Properties.Settings.Default.IP_CLOTH_Filter_GB_STRENGTH.ToString()));
+                newListViewItem.SubItems.Insert(55, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_gb_strength != null      ? ip_filter_gb_strength : Properties.Settings.Default.IP_CLOTH_Filter_GB_STRENGTH.ToString()));
                 newListViewItem.SubItems.Insert(56, new ListViewItem.ListViewSubItem(newListViewItem, ip_filter_gb_threshold != null      ? ip_filter_gb_threshold : Properties.Settings.Default.IP_CLOTH_Filter_GB_THRESHOLD.ToString()));
 
                 newListViewItem.SubItems.Insert(57, new ListViewItem.ListViewSubItem(newListViewItem, scale_value));
 
                 // Background-removal settings sit at 58 to 65, with its four colour values last.
                 newListViewItem.SubItems.Insert(58, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_enable));
-                newListViewItem.SubItems.Insert(59, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_calrity));
+                newListViewItem.SubItems.Insert(59, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_clarity));
                 newListViewItem.SubItems.Insert(60, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_strength));
-                newListViewItem.SubItems.Insert(61, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_ration));
+                newListViewItem.SubItems.Insert(61, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_ratio));
                 newListViewItem.SubItems.Insert(62, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_color_0));
                 newListViewItem.SubItems.Insert(63, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_color_1));
                 newListViewItem.SubItems.Insert(64, new ListViewItem.ListViewSubItem(newListViewItem, ip_bgRem_color_2));

@@ -161,15 +161,15 @@ namespace zeus
 
 				if (directorylistView.SelectedItems.Count == 1)
 				{
-					string selecteddirectConpath = directorylistView.SelectedItems[0].ImageKey;
+					string selectedDirectoryPath = directorylistView.SelectedItems[0].ImageKey;
 
 					// A folder that has been deleted on disk is removed from the bucket, the list,
 					// both image lists and the saved file, so it does not come back on the next
 					// start.
-					if (!Directory.Exists(selecteddirectConpath))
+					if (!Directory.Exists(selectedDirectoryPath))
 					{
 						Log.Write("directorylistView_ItemSelectionChanged : 所選目錄已不存在");
-						MessageBox.Show(string.Format(MDLocalize.GetString("Msg_DirectoryNotExist"), selecteddirectConpath, MDUtilities.APName), MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						MessageBox.Show(string.Format(MDLocalize.GetString("Msg_DirectoryNotExist"), selectedDirectoryPath, MDUtilities.APName), MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
 						string selectedImageKey = directorylistView.SelectedItems[0].ImageKey;
 
@@ -190,7 +190,7 @@ namespace zeus
 					else
 					{
 						//只要點選directory listview item :
-						directoryBucket.currentPath = selecteddirectConpath;
+						directoryBucket.currentPath = selectedDirectoryPath;
 						if (!string.IsNullOrEmpty(directoryBucket.currentPath))
 						{
 							LoadSettings(directoryBucket.currentPath);
@@ -205,7 +205,7 @@ namespace zeus
 								// integer text, or Parse throws; that exception is not caught here
 								// because only TwainException is.
 								thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(lvitem.ImageKey)] =
-									GetThumbNail((Bitmap)IPPorcessingEX(lvitem, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(lvitem.ImageKey)], true, true),
+									GetThumbNail((Bitmap)IPProcessingEX(lvitem, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(lvitem.ImageKey)], true, true),
 											 thumbNailSize, thumbNailSize, thumbBorderColor, Int32.Parse(lvitem.SubItems[6].Text), Int32.Parse(lvitem.SubItems[7].Text), Int32.Parse(lvitem.SubItems[18].Text));
 
 							}
@@ -614,15 +614,15 @@ namespace zeus
 				return;
 			}
 
-			int selecedItemindex = 0;
-			bool bDeletThumbnail = false;
+			int selectedItemIndex = 0;
+			bool bDeleteThumbnail = false;
 			foreach (ListViewItem itm in thumbnailView.Items)
 			{
 				if (itm.Selected == true)
 				{
-					selecedItemindex = itm.Index;
+					selectedItemIndex = itm.Index;
 
-					bDeletThumbnail = true;
+					bDeleteThumbnail = true;
 					// Only the first selected thumbnail is deleted per click.
 					deleteselectedimages(itm.Index);
 					thumbnailView.SelectedItems.Clear();
@@ -630,7 +630,7 @@ namespace zeus
 				}
 			}
 
-			if (bDeletThumbnail)
+			if (bDeleteThumbnail)
 			{
 				lastIndexofthumbnails = updatelastIndexofthumbnails(directoryBucket.currentPath, lastIndexofthumbnails);
 
@@ -654,19 +654,19 @@ namespace zeus
 				{
 					// After a deletion the selection moves to the item that took the deleted one's
 					// place. If the last item was deleted, the new last item is selected instead.
-					if (selecedItemindex == thumbnailView.Items.Count)
+					if (selectedItemIndex == thumbnailView.Items.Count)
 					{
-						thumbnailView.Items[selecedItemindex - 1].Selected = true;
+						thumbnailView.Items[selectedItemIndex - 1].Selected = true;
 					}
 					else
 					{
-						if (selecedItemindex == 0)
+						if (selectedItemIndex == 0)
 						{
-							thumbnailView.Items[selecedItemindex].Selected = true;
+							thumbnailView.Items[selectedItemIndex].Selected = true;
 						}
 						else
 						{
-							thumbnailView.Items[selecedItemindex].Selected = true;
+							thumbnailView.Items[selectedItemIndex].Selected = true;
 						}
 					}
 				}
@@ -701,11 +701,10 @@ namespace zeus
 			{
 				Log.Write("getCropRectOnFitImage Start");
 				Log.Write(string.Format("getCropRectOnFitImage : isEnableAutoCrop = {0}", isEnableAutoCrop));
-				int sliceNO = Convert.ToInt32(aSelectedItem.SubItems[18].Text);
-				// Slice 1 and 3 store the frame with width and height swapped, taking Height as
-				// the width. The code treats these slices as turned a quarter turn relative to the
-				// fit image.
-				if (sliceNO == 1 || sliceNO == 3)
+				int rotation = Convert.ToInt32(aSelectedItem.SubItems[18].Text);
+				// Rotations 1 and 3 store the frame with width and height swapped, taking Height as
+				// the width, as the image is turned a quarter turn relative to the fit image.
+				if (rotation == 1 || rotation == 3)
 				{
 					aSelectedItem.SubItems[66].Text = "0";
 					aSelectedItem.SubItems[67].Text = "0";

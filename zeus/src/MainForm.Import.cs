@@ -497,7 +497,7 @@ namespace zeus
                     {
                         // The 8bpp indexed output needs a gray palette, so that each index shows
                         // as the matching gray level.
-                        bitmap.Palette = SetGrayPallete(bitmap.Palette); //2015.02.20
+                        bitmap.Palette = SetGrayPalette(bitmap.Palette); //2015.02.20
                         byte[] srcLine = new byte[lineCount];
                         byte[] dstLine = new byte[bmpData.Stride];
                         long offsetReadpos = dataposition + croprect.Y * srcRowBytes + croprect.X * 3;
@@ -573,7 +573,7 @@ namespace zeus
                     }
                     else if (outpixelformat == PixelFormat.Format8bppIndexed)
                     {
-                        bitmap.Palette = SetGrayPallete(bitmap.Palette); //2015.02.20
+                        bitmap.Palette = SetGrayPalette(bitmap.Palette); //2015.02.20
                         byte[] dstLine = new byte[bmpData.Stride];
                         long offsetReadpos = dataposition + croprect.Y * srcRowBytes + croprect.X;
 

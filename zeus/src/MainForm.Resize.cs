@@ -146,7 +146,7 @@ namespace zeus
                                             // A new 8bpp indexed bitmap does not come with a grey
                                             // ramp. The palette must map index n to grey level n,
                                             // or the grey values show as arbitrary colours.
-                                            bitmap.Palette = MDUtilities.SetGrayPallete(bitmap.Palette);
+                                            bitmap.Palette = MDUtilities.SetGrayPalette(bitmap.Palette);
                                             int offsetdst = 0;
                                             int offsetsrc = 0;
                                             byte[] bmpBuf = new byte[bitmapData.Stride];
@@ -218,7 +218,7 @@ namespace zeus
                                         break;
                                     case PixelFormat.Format8bppIndexed:
                                         {
-                                            bitmap.Palette = MDUtilities.SetGrayPallete(bitmap.Palette);
+                                            bitmap.Palette = MDUtilities.SetGrayPalette(bitmap.Palette);
                                             int offsetdst = 0;
                                             byte[] bmpBuf = new byte[bitmapData.Stride];
                                             for (int y = 0; y < dstRealHeight; y++)
@@ -388,7 +388,7 @@ namespace zeus
                                                                 // the rest of the stride is left as it was.
                                                                 byte[] bmpBuf = new byte[dstRealWidth];
 
-                                                                bitmap.Palette = MDUtilities.SetGrayPallete(bitmap.Palette);
+                                                                bitmap.Palette = MDUtilities.SetGrayPalette(bitmap.Palette);
                                                                 // Here dst is not used as a buffer offset, so
                                                                 // resetting it has no effect on the copy.
                                                                 dst = 0;
@@ -452,7 +452,7 @@ namespace zeus
                                                         case PixelFormat.Format8bppIndexed:
                                                             {
                                                                 byte[] bmpBuf = new byte[dstRealWidth];
-                                                                bitmap.Palette = MDUtilities.SetGrayPallete(bitmap.Palette);
+                                                                bitmap.Palette = MDUtilities.SetGrayPalette(bitmap.Palette);
                                                                 dst = 0;
                                                                 for (int y = 0; y < nRet2; y++)
                                                                 {
@@ -639,7 +639,7 @@ namespace zeus
                 bitmap = new Bitmap((int)nDstWidth, (int)nDstHeight, PixelFormat.Format8bppIndexed);
                 if (bitmap == null) return;
                 bitmap.SetResolution(nDstRes, nDstRes);
-                bitmap.Palette = MDUtilities.SetGrayPallete(bitmap.Palette);
+                bitmap.Palette = MDUtilities.SetGrayPalette(bitmap.Palette);
                 bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, bitmap.PixelFormat);
                 scan0 = bitmapData.Scan0;
                 uint nStride = 0;
@@ -696,7 +696,7 @@ namespace zeus
                     Marshal.Copy(buf, 0, bitmapData2.Scan0, bitmapData2.Stride * nRet2);
                     dstImage.UnlockBits(bitmapData2);
 
-                    // Copy to targger bimtmapData from dstImage.
+                    // Copy to the target bitmapData from dstImage.
                     MDUtilities.RgbtoGray(dstImage, ref bmpbuf);
                     // The grey rows of this chunk are written at scan0, which then moves down by
                     // the same number of rows.

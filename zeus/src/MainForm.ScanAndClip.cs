@@ -95,20 +95,20 @@ namespace zeus
         /// Writes a copy of the raw file with a ruler along each edge, inside the band fRulerW cm
         /// wide that the crop rectangles leave out; returns the copy's path, or null on failure.
         /// </summary>
-        private string drawRulerOnWholeImag(string rawFilePath, ref SD_AlmedexRawImgHeader header)
+        private string drawRulerOnWholeImage(string rawFilePath, ref SD_AlmedexRawImgHeader header)
         {
-            Log.Write("drawRulerOnWholeImag Start");
+            Log.Write("drawRulerOnWholeImage Start");
             try
             {
                 if (NativeMethods.MIIDTGAPI.MIIDTGAPI_GatAlmedexRAWInfo(rawFilePath, ref header) != 1)
                 {
-                    Log.Write("drawRulerOnWholeImag End : MIIDTGAPI_GatAlmedexRAWInfo fail");
+                    Log.Write("drawRulerOnWholeImage End : MIIDTGAPI_GatAlmedexRAWInfo fail");
                     return null;
                 }
                 bool isColor = header.wFormat == 1 && header.wDepth == 24;
                 if (!isColor && !(header.wFormat == 0 && header.wDepth == 8))
                 {
-                    Log.Write("drawRulerOnWholeImag End : image type not supported");
+                    Log.Write("drawRulerOnWholeImage End : image type not supported");
                     return null;
                 }
                 int width = (int)header.dwWidth;
@@ -118,7 +118,7 @@ namespace zeus
                 int rulerWidth = Math.Min((int)(this.fRulerW / 2.54f * dpi), Math.Min(width, height) / 2);
                 if (rulerWidth <= 0)
                 {
-                    Log.Write("drawRulerOnWholeImag End : no room for the ruler");
+                    Log.Write("drawRulerOnWholeImage End : no room for the ruler");
                     return null;
                 }
 
@@ -128,7 +128,7 @@ namespace zeus
                     fs.Seek(header.dwHeaderSize, SeekOrigin.Begin);
                     if (fs.Read(rows, 0, rows.Length) != rows.Length)
                     {
-                        Log.Write("drawRulerOnWholeImag End : raw file too short");
+                        Log.Write("drawRulerOnWholeImage End : raw file too short");
                         return null;
                     }
                 }
@@ -170,12 +170,12 @@ namespace zeus
                     fs.Write(rows, 0, rows.Length);
                     fs.Write(rows, 0, Math.Min(rows.Length, rowBytes * header.wCheckHeight));
                 }
-                Log.Write("drawRulerOnWholeImag End");
+                Log.Write("drawRulerOnWholeImage End");
                 return rulerFilePath;
             }
             catch (Exception ex)
             {
-                Log.Write(string.Format("drawRulerOnWholeImag End : {0}", ex.Message));
+                Log.Write(string.Format("drawRulerOnWholeImage End : {0}", ex.Message));
                 return null;
             }
             finally
@@ -243,7 +243,7 @@ namespace zeus
         private static Bitmap ToGray(Bitmap rgb)
         {
             Bitmap gray = new Bitmap(rgb.Width, rgb.Height, PixelFormat.Format8bppIndexed);
-            gray.Palette = MDUtilities.SetGrayPallete(gray.Palette);
+            gray.Palette = MDUtilities.SetGrayPalette(gray.Palette);
             byte[] buffer = new byte[(rgb.Width + 3) / 4 * 4 * rgb.Height];
             MDUtilities.RgbtoGray(rgb, ref buffer);
             BitmapData data = gray.LockBits(new Rectangle(0, 0, gray.Width, gray.Height), ImageLockMode.WriteOnly, gray.PixelFormat);

@@ -64,7 +64,7 @@ namespace zeus
                             {
                                 //thumbnailimagelist의 이미지 업데이트
                                 thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(eachItem.ImageKey)] 
-                                        = GetThumbNail((Bitmap)IPPorcessingEX(eachItem, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(eachItem.ImageKey)], true, true)
+                                        = GetThumbNail((Bitmap)IPProcessingEX(eachItem, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(eachItem.ImageKey)], true, true)
                                                             , thumbNailSize, thumbNailSize, thumbBorderColor
                                                             , int.Parse(eachItem.SubItems[(int)LIST_ITEM_INDEX.REAL_WIDTH].Text)
                                                             , int.Parse(eachItem.SubItems[(int)LIST_ITEM_INDEX.REAL_HEIGHT].Text)
@@ -171,9 +171,9 @@ namespace zeus
             return Path.Combine(directoryBucket.currentPath, item.SubItems[2].Text + ".raw");
         }
 
-        public Image IPPorcessingEX(ListViewItem item, Image ori_img, bool isthumbnail, bool DoNotNeedcalculateBackgroundColor)
+        public Image IPProcessingEX(ListViewItem item, Image ori_img, bool isthumbnail, bool DoNotNeedcalculateBackgroundColor)
         {
-            Log.Write("IPPorcessingEX Start");
+            Log.Write("IPProcessingEX Start");
 
             // A null item falls back to the first selected item. With nothing selected, the result
             // is null.
@@ -181,7 +181,7 @@ namespace zeus
             {
                 if (thumbnailView.SelectedItems.Count <= 0)
                 {
-                    Log.Write("IPPorcessingEX End : thumbnailView.SelectedItems.Count <= 0");
+                    Log.Write("IPProcessingEX End : thumbnailView.SelectedItems.Count <= 0");
                     return null;
                 }
                 item = thumbnailView.SelectedItems[0];
@@ -189,11 +189,11 @@ namespace zeus
 
             if (ori_img == null)
             {
-                Log.Write("IPPorcessingEX End : ori_img is null");
+                Log.Write("IPProcessingEX End : ori_img is null");
                 return null;
             }
                         
-            Log.Write("IPPorcessingEX End");
+            Log.Write("IPProcessingEX End");
             // The image is returned as given, with no processing applied.
             return ori_img;
         }
@@ -205,7 +205,7 @@ namespace zeus
             {
                 //thumbnailimagelist의 이미지 업데이트
                 thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)]
-                        = GetThumbNail((Bitmap)IPPorcessingEX(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, true)
+                        = GetThumbNail((Bitmap)IPProcessingEX(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, true)
                                             , thumbNailSize, thumbNailSize, thumbBorderColor
                                             , int.Parse(item.SubItems[(int)LIST_ITEM_INDEX.REAL_WIDTH].Text)
                                             , int.Parse(item.SubItems[(int)LIST_ITEM_INDEX.REAL_HEIGHT].Text)

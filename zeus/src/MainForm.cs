@@ -347,7 +347,7 @@ namespace zeus
                         // Each thumbnail is rebuilt from its original image after processing.
                         // Sub-items 6, 7 and 18 supply values GetThumbNail needs, and they must
                         // parse as int.
-                        thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)this.IPPorcessingEX(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, true), this.thumbNailSize, this.thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[6].Text), int.Parse(item.SubItems[7].Text), int.Parse(item.SubItems[18].Text));
+                        thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)this.IPProcessingEX(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, true), this.thumbNailSize, this.thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[6].Text), int.Parse(item.SubItems[7].Text), int.Parse(item.SubItems[18].Text));
                     }
 
                     Log.Write("thumbnailImageListImagesAdd End");
@@ -588,7 +588,7 @@ namespace zeus
 
                         // Def 017
                         // 加入計算股線 line 的步驟: drawRulerOnWholeImage()
-                        string filename = this.drawRulerOnWholeImag(tmpRawFilepath, ref stAlmedexRawImgHeader);
+                        string filename = this.drawRulerOnWholeImage(tmpRawFilepath, ref stAlmedexRawImgHeader);
                         if (string.IsNullOrEmpty(filename))
                         {
                             Log.Write("SetupTwain - _twain.DataTransferred : drawRulerOnWholeImagefail.");
