@@ -504,7 +504,7 @@ namespace VelmeBex{
             if (SelectSaveScale == 4 || SelectSaveScale == 3 || SelectSaveScale == 2 || SelectSaveScale == 1)
                 Offset12_5Pos = new uint[Scale12_5ImageInfo.wSliceImageRowCounts * Scale12_5ImageInfo.wSliceImageColumnCounts];
             //計算RowBytes  
-            SliceImageRowBytes = Convert.ToUInt16(((RawImgHeader.wFormat == 1 ? 3900 : 1300) + 3) / 4 * 4);
+            SliceImageRowBytes = Convert.ToUInt16(((RawImgHeader.wFormat == 1 ? SliceImageWidth * 3 : SliceImageWidth) + 3) / 4 * 4);
             // The padded byte width of a full 100% tile row, which is also the step between tiles
             // across a source row. Example: 1300 gray pixels give 1300 bytes, and 1300 colour
             // pixels give 3900.

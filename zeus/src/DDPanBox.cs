@@ -335,7 +335,7 @@ namespace DDPanBox
             RectangleF frame = FrameToPaint(cropRect);
             PointF local = ToFrame(e.Location, frame);
             bool inside = Math.Abs(local.X) <= frame.Width / 2 + CornerGrip && Math.Abs(local.Y) <= frame.Height / 2 + CornerGrip;
-            if (e.Button == MouseButtons.Right && printType == 0)
+            if (e.Button == MouseButtons.Right && printType == (int)PRINTTYPE.FINGER)
             {
                 dragMode = DragMode.Turn;
                 dragAngle = frameAngle - AngleTo(e.Location);
@@ -396,7 +396,7 @@ namespace DDPanBox
             {
                 Owner.SaveCropFrameForDDPanBox(Rectangle.Round(cropRect), (ushort)printType);
                 // Only the finger frame keeps an angle (column 70); the palm frame stays upright.
-                if (printType == 0)
+                if (printType == (int)PRINTTYPE.FINGER)
                 {
                     Owner.SaveCropFrameRotateAngleForDDPanBox(frameAngle);
                 }

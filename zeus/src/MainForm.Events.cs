@@ -12,6 +12,7 @@ using NTwain;
 using NTwain.Data;
 using System.ComponentModel;
 using DDPanBox;
+using ImageView;
 
 namespace zeus
 {
@@ -206,7 +207,7 @@ namespace zeus
 								// because only TwainException is.
 								thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(lvitem.ImageKey)] =
 									GetThumbNail((Bitmap)IPProcessingEX(lvitem, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(lvitem.ImageKey)], true, true),
-											 thumbNailSize, thumbNailSize, thumbBorderColor, Int32.Parse(lvitem.SubItems[6].Text), Int32.Parse(lvitem.SubItems[7].Text), Int32.Parse(lvitem.SubItems[18].Text));
+											 thumbNailSize, thumbNailSize, thumbBorderColor, Int32.Parse(lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_RAW_Width].Text), Int32.Parse(lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_RAW_Height].Text), Int32.Parse(lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_IP_ROTATION].Text));
 
 							}
 							Log.Write("directorylistView_ItemSelectionChanged : do ip on thumbnailImageList images End");
@@ -294,19 +295,19 @@ namespace zeus
 			{
 				if (lvitem.Selected == true)
 				{
-					if (fingerType == 0)
+					if (fingerType == (int)PRINTTYPE.FINGER)
 					{
-						lvitem.SubItems[66].Text = rect.Left.ToString();
-						lvitem.SubItems[67].Text = rect.Top.ToString();
-						lvitem.SubItems[68].Text = rect.Width.ToString();
-						lvitem.SubItems[69].Text = rect.Height.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text = rect.Left.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_Y].Text = rect.Top.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_WIDTH].Text = rect.Width.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_HEIGHT].Text = rect.Height.ToString();
 					}
 					else
 					{
-						lvitem.SubItems[71].Text = rect.Left.ToString();
-						lvitem.SubItems[72].Text = rect.Top.ToString();
-						lvitem.SubItems[73].Text = rect.Width.ToString();
-						lvitem.SubItems[74].Text = rect.Height.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X].Text = rect.Left.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_Y].Text = rect.Top.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_WIDTH].Text = rect.Width.ToString();
+						lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_HEIGHT].Text = rect.Height.ToString();
 					}
 				}
 			}
@@ -319,7 +320,7 @@ namespace zeus
 				if (lvitem.Selected == true)
 				{
 					// Subitem 70 holds a single angle that is shared by both finger frames.
-					lvitem.SubItems[70].Text = angle.ToString();
+					lvitem.SubItems[(int)IMAGEPROPERTY.IMAGE_ACUARIS_FINGER_ROTATE_ANGLE].Text = angle.ToString();
 				}
 			}
 		}
@@ -701,33 +702,33 @@ namespace zeus
 			{
 				Log.Write("getCropRectOnFitImage Start");
 				Log.Write(string.Format("getCropRectOnFitImage : isEnableAutoCrop = {0}", isEnableAutoCrop));
-				int rotation = Convert.ToInt32(aSelectedItem.SubItems[18].Text);
+				int rotation = Convert.ToInt32(aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_IP_ROTATION].Text);
 				// Rotations 1 and 3 store the frame with width and height swapped, taking Height as
 				// the width, as the image is turned a quarter turn relative to the fit image.
-				if (rotation == 1 || rotation == 3)
+				if (rotation == (int)ROTATETYPES.ROTATE_90 || rotation == (int)ROTATETYPES.ROTATE_270)
 				{
-					aSelectedItem.SubItems[66].Text = "0";
-					aSelectedItem.SubItems[67].Text = "0";
-					aSelectedItem.SubItems[68].Text = fitimage.Height.ToString();
-					aSelectedItem.SubItems[69].Text = fitimage.Width.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_Y].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_WIDTH].Text = fitimage.Height.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_HEIGHT].Text = fitimage.Width.ToString();
 
-					aSelectedItem.SubItems[71].Text = "0";
-					aSelectedItem.SubItems[72].Text = "0";
-					aSelectedItem.SubItems[73].Text = fitimage.Height.ToString();
-					aSelectedItem.SubItems[74].Text = fitimage.Width.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_Y].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_WIDTH].Text = fitimage.Height.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_HEIGHT].Text = fitimage.Width.ToString();
 
 				}
 				else
 				{
-					aSelectedItem.SubItems[66].Text = "0";
-					aSelectedItem.SubItems[67].Text = "0";
-					aSelectedItem.SubItems[68].Text = fitimage.Width.ToString();
-					aSelectedItem.SubItems[69].Text = fitimage.Height.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_Y].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_WIDTH].Text = fitimage.Width.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_HEIGHT].Text = fitimage.Height.ToString();
 
-					aSelectedItem.SubItems[71].Text = "0";
-					aSelectedItem.SubItems[72].Text = "0";
-					aSelectedItem.SubItems[73].Text = fitimage.Width.ToString();
-					aSelectedItem.SubItems[74].Text = fitimage.Height.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_Y].Text = "0";
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_WIDTH].Text = fitimage.Width.ToString();
+					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_HEIGHT].Text = fitimage.Height.ToString();
 				}
 
 				if (!isEnableAutoCrop)

@@ -318,20 +318,20 @@ namespace zeus
 
             // PRINT_TYPE selects which group of four subitems holds the crop rectangle (X, Y,
             // Width, Height). The subitem layout must stay in step with what AddImage writes.
-            if (zeus.Properties.Settings.Default.PRINT_TYPE == 0)
+            if (zeus.Properties.Settings.Default.PRINT_TYPE == (int)PRINTTYPE.FINGER)
             {
-                imageViewPicBox.convertCropRectFromDraw2Paint(new System.Drawing.Rectangle(Convert.ToInt32(lvi.SubItems[66].Text),
-                                                                          Convert.ToInt32(lvi.SubItems[67].Text),
-                                                                          Convert.ToInt32(lvi.SubItems[68].Text),
-                                                                          Convert.ToInt32(lvi.SubItems[69].Text)));
+                imageViewPicBox.convertCropRectFromDraw2Paint(new System.Drawing.Rectangle(Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text),
+                                                                          Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_Y].Text),
+                                                                          Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_WIDTH].Text),
+                                                                          Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_HEIGHT].Text)));
 
             }
             else
             {
-                imageViewPicBox.convertCropRectFromDraw2Paint(new System.Drawing.Rectangle(Convert.ToInt32(lvi.SubItems[71].Text),
-                                                              Convert.ToInt32(lvi.SubItems[72].Text),
-                                                              Convert.ToInt32(lvi.SubItems[73].Text),
-                                                              Convert.ToInt32(lvi.SubItems[74].Text)));
+                imageViewPicBox.convertCropRectFromDraw2Paint(new System.Drawing.Rectangle(Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X].Text),
+                                                              Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_Y].Text),
+                                                              Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_WIDTH].Text),
+                                                              Convert.ToInt32(lvi.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_HEIGHT].Text)));
             }
 
             if (progress != null)

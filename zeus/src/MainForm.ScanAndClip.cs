@@ -448,7 +448,7 @@ namespace zeus
                 return;
             }
 
-            int first = Properties.Settings.Default.PRINT_TYPE == 0 ? (int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X : (int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X;
+            int first = Properties.Settings.Default.PRINT_TYPE == (int)PRINTTYPE.FINGER ? (int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X : (int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X;
             Rectangle frame = new Rectangle(Convert.ToInt32(item.SubItems[first].Text), Convert.ToInt32(item.SubItems[first + 1].Text),
                                             Convert.ToInt32(item.SubItems[first + 2].Text), Convert.ToInt32(item.SubItems[first + 3].Text));
             float angle = Convert.ToSingle(item.SubItems[first + 4].Text);

@@ -144,7 +144,7 @@ namespace zeus
         {
             if (fingerradioBtn.Checked)
             {
-                Properties.Settings.Default.PRINT_TYPE = 0;
+                Properties.Settings.Default.PRINT_TYPE = (int)PRINTTYPE.FINGER;
                 thumbnailView_ItemSelectionChanged(thumbnailView, null);
             }
         }
@@ -153,7 +153,7 @@ namespace zeus
         {
             if (palmradioBtn.Checked)
             {
-                Properties.Settings.Default.PRINT_TYPE = 1;
+                Properties.Settings.Default.PRINT_TYPE = (int)PRINTTYPE.PALM;
                 thumbnailView_ItemSelectionChanged(thumbnailView, null);
             }
         }

@@ -168,7 +168,7 @@ namespace zeus
         private string getrawfilename(ListViewItem item)
         {
             // The raw file name is built from sub-item column 2 in the current bucket path.
-            return Path.Combine(directoryBucket.currentPath, item.SubItems[2].Text + ".raw");
+            return Path.Combine(directoryBucket.currentPath, item.SubItems[(int)IMAGEPROPERTY.IMAGE_FileName].Text + ".raw");
         }
 
         public Image IPProcessingEX(ListViewItem item, Image ori_img, bool isthumbnail, bool DoNotNeedcalculateBackgroundColor)

@@ -255,7 +255,7 @@ namespace zeus
                         douProgress = new DoubleProgress(this);
                     }
 
-                    if (zeus.Properties.Settings.Default.PRINT_TYPE == 0)
+                    if (zeus.Properties.Settings.Default.PRINT_TYPE == (int)PRINTTYPE.FINGER)
                     {
                         fingerradioBtn.Checked = true;
                         palmradioBtn.Checked = false;
@@ -347,7 +347,7 @@ namespace zeus
                         // Each thumbnail is rebuilt from its original image after processing.
                         // Sub-items 6, 7 and 18 supply values GetThumbNail needs, and they must
                         // parse as int.
-                        thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)this.IPProcessingEX(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, true), this.thumbNailSize, this.thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[6].Text), int.Parse(item.SubItems[7].Text), int.Parse(item.SubItems[18].Text));
+                        thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)this.IPProcessingEX(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, true), this.thumbNailSize, this.thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.IMAGE_RAW_Width].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IMAGE_RAW_Height].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IMAGE_IP_ROTATION].Text));
                     }
 
                     Log.Write("thumbnailImageListImagesAdd End");
@@ -625,19 +625,19 @@ namespace zeus
 
                         // Finger and palm keep their crop rectangles in different sub-item
                         // columns: 66 to 69 for finger and 71 to 74 for palm.
-                        if (0 == zeus.Properties.Settings.Default.PRINT_TYPE)
+                        if ((int)PRINTTYPE.FINGER == zeus.Properties.Settings.Default.PRINT_TYPE)
                         {
-                            imageViewPicBox.convertCropRectFromDraw2Paint((RectangleF)(new Rectangle(Convert.ToInt32(addedItem.SubItems[66].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[67].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[68].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[69].Text))));
+                            imageViewPicBox.convertCropRectFromDraw2Paint((RectangleF)(new Rectangle(Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text),
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_Y].Text),
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_WIDTH].Text),
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_HEIGHT].Text))));
                         }
                         else
                         {
-                            imageViewPicBox.convertCropRectFromDraw2Paint((RectangleF)(new Rectangle(Convert.ToInt32(addedItem.SubItems[71].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[72].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[73].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[74].Text))));
+                            imageViewPicBox.convertCropRectFromDraw2Paint((RectangleF)(new Rectangle(Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X].Text),
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_Y].Text),
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_WIDTH].Text),
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_HEIGHT].Text))));
                         }
 
                         if (!string.IsNullOrEmpty(directoryBucket.currentPath))
@@ -650,7 +650,7 @@ namespace zeus
 
                         // Def 017
                         int nSaveImgRet = this.SaveImage(thumbnailView.SelectedItems[0], savePath, AFISAPI.ScannedImageTypes.FINGER_IMAGE, false, true);
-                        if (1 == nSaveImgRet)
+                        if ((int)NativeMethods.FUNCTION_RETURN.IMG_SUCCESS == nSaveImgRet)
                         {
                             this.WriteDatForScannedImage(datSaveName, stAlmedexRawImgHeader);
                         }
