@@ -1492,8 +1492,7 @@ namespace VelmeBex{
             // The MemoryStream is left open because GDI+ needs the source stream for the whole
             // life of an Image made by FromStream.
             MemoryStream ms = new MemoryStream(byteArrayIn);
-            Image returnImage = Image.FromStream(ms);
-            return returnImage;
+            return Image.FromStream(ms);
         }  
         /// <summary>  
         /// 合併圖片  

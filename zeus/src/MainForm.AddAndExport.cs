@@ -291,7 +291,7 @@ namespace zeus {
             progressCount++;
             // ProgressBar.Value throws if the value lies outside the bar's Minimum to Maximum
             // range.
-            this.progressBar.Value = (int)value;
+            this.progressBar.Value = value;
             Log.Write("ProgressCallbackfunc End");
         }
 
@@ -307,10 +307,9 @@ namespace zeus {
                 return;
             }
 
-            string current_time = "";
             // Default file name is the current time as fourteen digits, year through second.
             System.DateTime now = System.DateTime.Now;
-            current_time = String.Format("{0:0000}{1:00}{2:00}{3:00}{4:00}{5:00}", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
+            string current_time = String.Format("{0:0000}{1:00}{2:00}{3:00}{4:00}{5:00}", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
 
             System.Windows.Forms.SaveFileDialog savedlg = new System.Windows.Forms.SaveFileDialog();
             savedlg.FileName = current_time;
@@ -449,7 +448,7 @@ namespace zeus {
 
                 Log.Write("SaveImage : MIIDTGAPI_SaveImage Start");
                 // Result codes, as logged: 0 fail, 1 success, 3 cancel.
-                result = (int)NativeMethods.MIIDTGAPI.MIIDTGAPI_SaveImage(dspfilename, dstfilename, fileformat, false);
+                result = NativeMethods.MIIDTGAPI.MIIDTGAPI_SaveImage(dspfilename, dstfilename, fileformat, false);
                 Log.Write(string.Format("SaveImage : MIIDTGAPI_SaveImage End, result = {0}.  (0 : Fail, 1 : Success, 3 : Cancel)", result));
 
                 if (result != (int)NativeMethods.FUNCTION_RETURN.IMG_SUCCESS) {

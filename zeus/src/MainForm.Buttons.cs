@@ -334,8 +334,7 @@ namespace zeus
                     // Marshal.SizeOf(int) is 4, the size of the length prefix that
                     // WriteDatForScannedImage writes.
                     byte[] headByte = new byte[iHeadSize];
-                    IntPtr headPtr = System.IntPtr.Zero;
-                    headPtr = Marshal.AllocHGlobal((int)iHeadSize);
+                    IntPtr headPtr = Marshal.AllocHGlobal((int)iHeadSize);
 
                     fileStream.Seek(0, SeekOrigin.Begin);
                     fileStream.Read(headByte, 0, headByte.Length);

@@ -53,7 +53,7 @@ namespace zeus
                     }
 
                     //ImageView Init
-                    if (imageViewPicBox.imagechanged(getrawfilename(thumbnailView.SelectedItems[0]), Convert.ToSingle(thumbnailView.SelectedItems[0].SubItems[(int)LIST_ITEM_INDEX.DPI].Text), Convert.ToInt32(thumbnailView.SelectedItems[0].SubItems[(int)LIST_ITEM_INDEX.ROTATE].Text), (thumbnailView.SelectedItems[0].SubItems[(int)LIST_ITEM_INDEX.FITIMAGE_APPLIED].Text == "1" ? true : false),
+                    if (imageViewPicBox.imagechanged(getrawfilename(thumbnailView.SelectedItems[0]), Convert.ToSingle(thumbnailView.SelectedItems[0].SubItems[(int)LIST_ITEM_INDEX.DPI].Text), Convert.ToInt32(thumbnailView.SelectedItems[0].SubItems[(int)LIST_ITEM_INDEX.ROTATE].Text), thumbnailView.SelectedItems[0].SubItems[(int)LIST_ITEM_INDEX.FITIMAGE_APPLIED].Text == "1",
                         Crop_x, Properties.Settings.Default.PRINT_TYPE))
                     {
                         // imagechanged returning false leaves the thumbnail, the crop area and the

@@ -408,7 +408,7 @@ namespace zeus
             foreach (ListViewItem item in thumbnailView.Items)
             {
                 // This restores the selection saved in settings by matching the image key.
-                item.Selected = (item.ImageKey == zeus.Properties.Settings.Default.MAIN_SelectedImageKey) ? true : false;
+                item.Selected = item.ImageKey == zeus.Properties.Settings.Default.MAIN_SelectedImageKey;
             }
 
             if (startform != null)
@@ -627,17 +627,17 @@ namespace zeus
                         // columns: 66 to 69 for finger and 71 to 74 for palm.
                         if ((int)PRINTTYPE.FINGER == zeus.Properties.Settings.Default.PRINT_TYPE)
                         {
-                            imageViewPicBox.convertCropRectFromDraw2Paint((RectangleF)(new Rectangle(Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text),
+                            imageViewPicBox.convertCropRectFromDraw2Paint(new Rectangle(Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text),
                                                                                                     Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_Y].Text),
                                                                                                     Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_WIDTH].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_HEIGHT].Text))));
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_HEIGHT].Text)));
                         }
                         else
                         {
-                            imageViewPicBox.convertCropRectFromDraw2Paint((RectangleF)(new Rectangle(Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X].Text),
+                            imageViewPicBox.convertCropRectFromDraw2Paint(new Rectangle(Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_X].Text),
                                                                                                     Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_Y].Text),
                                                                                                     Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_WIDTH].Text),
-                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_HEIGHT].Text))));
+                                                                                                    Convert.ToInt32(addedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_PALM_FRAME_HEIGHT].Text)));
                         }
 
                         if (!string.IsNullOrEmpty(directoryBucket.currentPath))
