@@ -35,9 +35,9 @@ namespace zeus {
             string settingfilename = "mifp";
             ThumbnailSettings settingsfileproperties = new ThumbnailSettings();
             int count_thumbnailsListview = 0;
-            ThumbnailBucket tmbnailbucket = new ThumbnailBucket();
-            tmbnailbucket.thumbnailPath = this.directoryBucket.currentPath;
-            tmbnailbucket.thumbnails = new ArrayList();
+            ThumbnailBucket thumbnailbucket = new ThumbnailBucket();
+            thumbnailbucket.thumbnailPath = this.directoryBucket.currentPath;
+            thumbnailbucket.thumbnails = new ArrayList();
             ThumbnailProperties settingsproperties;
             // One record per list item, in the order the list currently holds them.
             foreach (ListViewItem item in this.thumbnailView.Items) {
@@ -130,13 +130,13 @@ namespace zeus {
                 // AddImage appends to both together. A key that is not in the list gives -1 and
                 // the indexer throws.
                 settingsproperties.image = (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)];
-                tmbnailbucket.thumbnails.Add(settingsproperties);
+                thumbnailbucket.thumbnails.Add(settingsproperties);
                 count_thumbnailsListview++;
             }
             // The counter is saved with the list so numbering continues after the list is
             // reloaded.
-            tmbnailbucket.lastIndexofthumbnails = lastIndexofthumbnails;
-            settingsfileproperties.Add(tmbnailbucket);
+            thumbnailbucket.lastIndexofthumbnails = lastIndexofthumbnails;
+            settingsfileproperties.Add(thumbnailbucket);
 
             // File.Create replaces an existing settings file, so each save holds only the current
             // list.
@@ -358,7 +358,7 @@ namespace zeus {
             int result = 0;
             try {
                 Log.Write("SaveImage Start");
-                string dspfilename = null;
+                string rawfilename = null;
 
                 if (item == null) {
                     MessageBox.Show(this, MDLocalize.GetString("Msg_SaveImageError_ItemIsNull"), MDUtilities.twainAPName, System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -386,10 +386,10 @@ namespace zeus {
                 NativeMethods.MIIDTGAPI.MIIDTGAPI_ImageXferCallBack(this.imgxfercallbackfunc);
                 NativeMethods.MIIDTGAPI.MIIDTGAPI_SetProgressCallBack(this.progresscallbackfunc);
 
-                dspfilename = getrawfilename(item);
-                if (NativeMethods.MIIDTGAPI.MIIDTGAPI_GatAlmedexRAWInfo(dspfilename, ref stAlmedexRawImgHeader) != 1) {
+                rawfilename = getrawfilename(item);
+                if (NativeMethods.MIIDTGAPI.MIIDTGAPI_GatAlmedexRAWInfo(rawfilename, ref stAlmedexRawImgHeader) != 1) {
                     Log.Write("SaveImage : MIIDTGAPI_GatAlmedexRAWInfo fail");
-                    MessageBox.Show(this, string.Format(MDLocalize.GetString("Msg_GetRawInfoError") + "\n{0}", dspfilename), MDUtilities.twainAPName, System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(this, string.Format(MDLocalize.GetString("Msg_GetRawInfoError") + "\n{0}", rawfilename), MDUtilities.twainAPName, System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     result = 0;
                     if (isShowProgressBar) progressBar.Hide();
                     Log.Write("SaveImage End");
@@ -448,7 +448,7 @@ namespace zeus {
 
                 Log.Write("SaveImage : MIIDTGAPI_SaveImage Start");
                 // Result codes, as logged: 0 fail, 1 success, 3 cancel.
-                result = NativeMethods.MIIDTGAPI.MIIDTGAPI_SaveImage(dspfilename, dstfilename, fileformat, false);
+                result = NativeMethods.MIIDTGAPI.MIIDTGAPI_SaveImage(rawfilename, dstfilename, fileformat, false);
                 Log.Write(string.Format("SaveImage : MIIDTGAPI_SaveImage End, result = {0}.  (0 : Fail, 1 : Success, 3 : Cancel)", result));
 
                 if (result != (int)NativeMethods.FUNCTION_RETURN.IMG_SUCCESS) {

@@ -49,7 +49,7 @@ namespace zeus
 
         public static string APIniFilename;
 
-        private IPSettings ipseting = new IPSettings();
+        private IPSettings ipSettings = new IPSettings();
         private SD_AlmedexRawImgHeader stAlmedexRawImgHeader = new SD_AlmedexRawImgHeader();
 
         private StartForm startform = null;
