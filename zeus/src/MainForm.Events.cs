@@ -703,8 +703,8 @@ namespace zeus
 				Log.Write("getCropRectOnFitImage Start");
 				Log.Write(string.Format("getCropRectOnFitImage : isEnableAutoCrop = {0}", isEnableAutoCrop));
 				int rotation = Convert.ToInt32(aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_IP_ROTATION].Text);
-				// Rotations 1 and 3 store the frame with width and height swapped, taking Height as
-				// the width, as the image is turned a quarter turn relative to the fit image.
+				// A 90 or 270 degree rotation stores the frame with width and height swapped, taking
+				// Height as the width, as the image is turned a quarter turn relative to the fit image.
 				if (rotation == (int)ROTATETYPES.ROTATE_90 || rotation == (int)ROTATETYPES.ROTATE_270)
 				{
 					aSelectedItem.SubItems[(int)IMAGEPROPERTY.IMAGE_CROP_FINGER_FRAME_X].Text = "0";
